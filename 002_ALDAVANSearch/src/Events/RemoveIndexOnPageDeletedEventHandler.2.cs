@@ -1,0 +1,34 @@
+using ALDAVAN.Event;
+using ALDAVAN.Page;
+using ALDAVAN.Search.Service;
+
+namespace ALDAVAN.Search.Events
+{
+    /// <summary>
+    /// Removes the page's index entry. Detail pages are skipped because the converter returns null
+    /// for them.
+    /// </summary>
+    public class RemoveIndexOnPageDeletedEventHandler : IEventHandler
+    {
+        private readonly ISearchService _searchService;
+        private readonly IWebPageConverter _webPageConverter;
+
+        public RemoveIndexOnPageDeletedEventHandler(ISearchService searchService, IWebPageConverter webPageConverter)
+        {
+            _searchService = searchService;
+            _webPageConverter = webPageConverter;
+        }
+
+        public void Handle(object entity, EventArg e)
+        {
+            if (entity is PageEntity page)
+            {
+                var webPage = _webPageConverter.ConvertFromPage(page);
+                if (webPage != null)
+                {
+                    _searchService.Remove(webPage);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using ALDAVAN.Event;
+using ALDAVAN.Page;
+using ALDAVAN.Search.Service;
+using Easy.Enums;
+
+namespace ALDAVAN.Search.Events
+{
+    /// <summary>
+    /// Removes the page's record. Detail-page URLs convert to null, so those records are left
+    /// untouched.
+    /// </summary>
+    public class RemoveIndexOnPageDeletedEventHandler : IEventHandler
+    {
+        private readonly ISearchService _searchService;
+        private readonly IWebPageConverter _webPageConverter;
+        public RemoveIndexOnPageDeletedEventHandler(ISearchService searchService, IWebPageConverter webPageConverter)
+        {
+            _searchService = searchService;
+            _webPageConverter = webPageConverter;
+        }
+        public void Handle(object entity, EventArg e)
+        {
+            if (entity is PageEntity layout)
+            {
+                var webPage = _webPageConverter.ConvertFromPage(layout);
+                if (webPage != null)
+                {
+                    _searchService.Remove(webPage);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Easy;
+using ALDAVAN.Article.Models;
+using ALDAVAN.Event;
+using ALDAVAN.Page;
+using ALDAVAN.Search.Models;
+using ALDAVAN.Search.Service;
+
+namespace ALDAVAN.Search.Events
+{
+    public class UpdatePageUrlOnPageUrlChangedEventHandler : IEventHandler
+    {
+        private readonly ISearchService _searchService;
+        private readonly IHostOptionProvider _hostOptionProvider;
+        public UpdatePageUrlOnPageUrlChangedEventHandler(ISearchService searchService,IHostOptionProvider hostOptionProvider)
+        {
+            _searchService = searchService;
+            _hostOptionProvider = hostOptionProvider;
+        }
+        /// <summary>
+        /// e.Data carries the page's previous URL. Without it the event does nothing.
+        /// </summary>
+        public void Handle(object entity, EventArg e)
+        {
+            if (entity is PageEntity page && e.Data != null)
+            {
+                string oldUrl = ToPath(e.Data.ToString());
+                var webPages = _searchService.GetByUrlStartsWith(_hostOptionProvider.GetHost(), oldUrl);
+                foreach (var webPgage in webPages)
+                {
+                    _searchService.Remove(webPgage);
+                    // The old prefix is replaced by the new page URL and the remainder is kept.
+                    // For example, old "/news", new "~/blog" and record "/news/a?id=1" give
+                    // "/blog/a?id=1".
+                    webPgage.PathAndQuery = ToPath(page.Url + webPgage.PathAndQuery.Substring(oldUrl.Length));
+                    _searchService.Index(webPgage);
+                }
+            }
+        }
+        /// <summary>
+        /// Turns "~/" into "/" so stored paths and page URLs compare in the same form.
+        /// </summary>
+        string ToPath(string url) => url.Replace("~/", "/");
+    }
+}

@@ -1,0 +1,11 @@
+using Easy.Models;
+
+namespace ALDAVAN.Search.Models
+{
+    /// <summary>
+    /// Editor entity with no members of its own.
+    /// </summary>
+    public class CrawlResult:EditorEntity
+    {
+    }
+}
