@@ -1,0 +1,9 @@
+using Easy.RepositoryPattern;
+using ALDAVAN.Video.Models;
+
+namespace ALDAVAN.Video.Service
+{
+    public interface IVideoGalleryService : IService<VideoGallery>
+    {
+    }
+}
