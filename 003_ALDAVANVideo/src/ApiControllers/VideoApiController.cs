@@ -1,6 +1,5 @@
-using Easy.Mvc.Server.Event;
 using ALDAVAN.Api;
-using ALDAVAN.Extend;
+using Easy.Mvc.Authorize;
 using ALDAVAN.Video.Models;
 using ALDAVAN.Video.Service;
 using Microsoft.AspNetCore.Cors;

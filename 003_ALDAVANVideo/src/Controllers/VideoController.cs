@@ -15,7 +15,6 @@ using Easy.LINQ.Query;
 using System.Linq.Expressions;
 using System.Collections.Generic;
 using System;
-using ALDAVAN.Extend;
 
 namespace ALDAVAN.Video.Controllers
 {

@@ -4,11 +4,12 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Easy.Models;
 using Easy.RepositoryPattern;
+using ALDAVAN.MultiLanguage;
 
 namespace ALDAVAN.Video.Models
 {
     [DataTable("Video")]
-    public class VideoEntity : EditorEntity, IExtendAbleObject
+    public class VideoEntity : EditorEntity, ILocalizeEntity, IExtendAbleObject
     {
         [Key]
         public int ID { get; set; }
@@ -24,6 +25,10 @@ namespace ALDAVAN.Video.Models
         public int? Counter { get; set; }
         public bool IsPublish { get; set; }
         public DateTime? PublishDate { get; set; }
+        [NotMapped]
+        public ExtendPropertyCollection Properties { get; set; }
+        [NotMapped]
+        public IList<VideoEntity> CultureContents { get; set; }
         [NotMapped]
         public int[] VideoTypeIDs { get; set; }
         /// <summary>

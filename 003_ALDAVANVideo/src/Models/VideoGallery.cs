@@ -24,7 +24,7 @@ namespace ALDAVAN.Video.Models
 
     public class GalleryVideo
     {
-        public int VideoID { get; set; }
+        public int? VideoID { get; set; }
         public string Title { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using Easy;
 using Easy.Constant;
 using System.Linq;
 using System.Linq.Expressions;
-using ALDAVAN.Extend;
 using ALDAVAN.MetaData;
 using ALDAVAN.Video.Service;
 using ALDAVAN.Widget;

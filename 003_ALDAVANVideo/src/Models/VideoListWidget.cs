@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using ALDAVAN.Extend;
 using ALDAVAN.MetaData;
 using ALDAVAN.Widget;
 

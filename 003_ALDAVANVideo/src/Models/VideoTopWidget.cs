@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using ALDAVAN.Extend;
 using ALDAVAN.MetaData;
 using ALDAVAN.Widget;
 

@@ -1,11 +1,12 @@
 using System.ComponentModel.DataAnnotations;
 using Easy.Models;
 using Easy.RepositoryPattern;
+using ALDAVAN.MultiLanguage;
 
 namespace ALDAVAN.Video.Models
 {
     [DataTable("VideoType")]
-    public class VideoType : EditorEntity
+    public class VideoType : EditorEntity, ILocalizeEntity
     {
         [Key]
         public int ID { get; set; }

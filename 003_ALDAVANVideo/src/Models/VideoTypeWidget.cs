@@ -1,7 +1,6 @@
 using Easy.Constant;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using ALDAVAN.Extend;
 using ALDAVAN.MetaData;
 using ALDAVAN.Widget;
 
