@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using ALDAVAN.Event;
+using ALDAVAN.Video.Models;
+using ALDAVAN.Video.Service;
+using Easy.Constant;
+using Easy.Mvc.Authorize;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ALDAVAN.Tests
+{
+    /// <summary>Requests and services shared by the Video tests.</summary>
+    public static class VideoTestHelper
+    {
+        public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        public static Task<HttpResponseMessage> PostForm(this HttpClient client, string url, params (string, string)[] fields)
+            => client.PostAsync(url, new FormUrlEncodedContent(fields.Select(m => new KeyValuePair<string, string>(m.Item1, m.Item2))));
+
+        public static Task<HttpResponseMessage> SendJson(this HttpClient client, HttpMethod method, string url, object body)
+            => client.SendAsync(new HttpRequestMessage(method, url) { Content = new StringContent(JToken.FromObject(body).ToString(), Encoding.UTF8, "application/json") });
+
+        public static async Task<JToken> ReadJson(this HttpResponseMessage response) => JToken.Parse(await response.Content.ReadAsStringAsync());
+
+        /// <summary>Runs an action with the plug-in's services of one scope.</summary>
+        public static void InScope(this HostFixture host, Action<IServiceProvider> action)
+        {
+            using (var scope = host.Services.CreateScope())
+            {
+                action(scope.ServiceProvider);
+            }
+        }
+
+        public static async Task<int> AddVideoType(this HostFixture host, string title, int parentId = 0, int? displayOrder = null)
+        {
+            var response = await host.Admin().PostForm("/VideoType/Create", ("Title", title), ("Name", title), ("ParentID", parentId.ToString()),
+                ("DisplayOrder", displayOrder?.ToString() ?? ""), ("CultureID", "1"), ("ActionType", "Save"));
+            return int.Parse(response.Headers.Location.ToString().Split('/').Last());
+        }
+
+        /// <summary>Adds a video through the admin form; answers its ID.</summary>
+        public static async Task<int> AddVideo(this HostFixture host, string name, int typeId, bool publish = true)
+        {
+            var response = await host.Admin().PostForm("/Video/Create", ("Title", name + " title"), ("Name", name), ("VideoUrl", "/v/" + name + ".mp4"),
+                ("CultureID", "1"), ("Status", "1"), ("VideoTypeIDs", typeId.ToString()), ("ActionType", publish ? "Publish" : "Save"));
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            return int.Parse(response.Headers.Location.ToString().Split('/').Last());
+        }
+
+        public static VideoEntity GetVideo(this HostFixture host, int id)
+        {
+            VideoEntity video = null;
+            host.InScope(s => video = s.GetRequiredService<IVideoService>().Get(id));
+            return video;
+        }
+    }
+
+    [Collection("host")]
+    public class VideoTests
+    {
+        private readonly HostFixture _host;
+        public VideoTests(HostFixture host) => _host = host;
+
+        [Fact]
+        public async Task VideoAdminCreatesListsEditsCopiesAndDeletes()
+        {
+            var admin = _host.Admin();
+            var typeId = await _host.AddVideoType(VideoTestHelper.Unique("type"));
+            var name = VideoTestHelper.Unique("video");
+            var id = await _host.AddVideo(name, typeId);
+            var video = _host.GetVideo(id);
+            Assert.True(video.IsPublish);
+            Assert.Equal(new[] { typeId }, video.VideoTypeIDs);
+
+            var list = await (await admin.PostForm("/Video/GetList", ("Columns[0].Data", "VideoTypeIDs"), ("Columns[0].Search.Value", typeId.ToString()))).ReadJson();
+            var row = Assert.Single(list["data"]);
+            Assert.Equal(name, (string)row["name"]);
+            Assert.Equal(typeId, (int)row["videoTypeIDs"][0]);
+
+            var edit = await admin.PostForm($"/Video/Edit/{id}?ReturnUrl=/Video/Select", ("ID", id.ToString()), ("ContentID", id.ToString()), ("CultureID", "1"),
+                ("Title", "changed"), ("Name", name), ("VideoUrl", "/v/x.mp4"), ("Status", "1"), ("VideoTypeIDs", typeId.ToString()), ("ActionType", "Save"));
+            Assert.Equal("/Video/Select", edit.Headers.Location.ToString());
+            Assert.Equal("changed", _host.GetVideo(id).Title);
+
+            var copy = await admin.GetStringAsync($"/Video/Copy/{id}");
+            Assert.Contains("value=\"changed - Copy\"", copy);
+            var copied = await admin.PostForm("/Video/Copy", ("Title", "changed - Copy"), ("VideoUrl", "/v/x.mp4"), ("CultureID", "1"), ("Status", "1"), ("ActionType", "Save"));
+            var copyId = int.Parse(copied.Headers.Location.ToString().Split('/').Last());
+            Assert.NotEqual(id, copyId);
+            Assert.False(_host.GetVideo(copyId).IsPublish);
+            Assert.Equal(copyId.ToString(), _host.GetVideo(copyId).ContentID);
+
+            Assert.Equal(1, (int)(await (await admin.PostAsync($"/Video/Delete/{copyId}", null)).ReadJson())["status"]);
+            Assert.Null(_host.GetVideo(copyId));
+            var removed = await admin.PostForm($"/Video/Edit/{id}", ("ID", id.ToString()), ("ContentID", id.ToString()), ("ActionType", "Delete"));
+            Assert.Equal("/Video", removed.Headers.Location.ToString());
+            Assert.Null(_host.GetVideo(id));
+            Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/Video/Select")).StatusCode);
+        }
+
+        [Fact]
+        public async Task VideoFormIsShownAgainOnAnErrorAndRefusedWithoutToken()
+        {
+            var admin = _host.Admin();
+            var typeId = await _host.AddVideoType(VideoTestHelper.Unique("type"));
+            var name = VideoTestHelper.Unique("video");
+            await _host.AddVideo(name, typeId);
+
+            var again = await admin.PostForm("/Video/Create", ("Title", "kept title"), ("Name", name), ("VideoUrl", "/v/a.mp4"), ("CultureID", "1"), ("ActionType", "Save"));
+            var html = await again.Content.ReadAsStringAsync();
+            Assert.Equal(HttpStatusCode.OK, again.StatusCode);
+            Assert.Contains("Name already exists", html);
+            Assert.Contains("kept title", html);
+
+            var noUrl = await (await admin.PostForm("/Video/Create", ("Title", "t"), ("Name", VideoTestHelper.Unique("n")), ("CultureID", "1"), ("ActionType", "Save"))).Content.ReadAsStringAsync();
+            Assert.Contains("data-valmsg-for=\"VideoUrl\" data-valmsg-replace=\"true\">Please upload video or input video code", noUrl);
+
+            var anonymous = _host.Anonymous();
+            Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.GetAsync("/Video")).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostForm("/Video/Create", ("Title", "t"))).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsync("/VideoType/Delete/1", null)).StatusCode);
+        }
+
+        private class Recorder : IEventManager, IAuthorizer
+        {
+            public List<string> Events { get; } = new List<string>();
+            public void Trigger(string eventName, object entity, object data = null) => Events.Add(eventName.Replace("ALDAVAN.Events.", ""));
+            public bool Authorize(string permission) => permission != "Video_Publish";
+        }
+
+        [Fact]
+        public void VideoServiceRaisesEventsChecksNamesPerCultureAndNeedsPublishRight()
+        {
+            var recorder = new Recorder();
+            _host.InScope(services =>
+            {
+                var service = ActivatorUtilities.CreateInstance<VideoService>(services, (IEventManager)recorder, (IAuthorizer)recorder);
+                var name = VideoTestHelper.Unique("video");
+                var video = new VideoEntity { Name = name, VideoCode = "code", CultureID = 1, ActionType = ActionType.Publish };
+                Assert.False(service.Add(video, new MultiLanguage.CultureFlag()).HasError);
+                Assert.False(video.IsPublish);
+                Assert.Equal(video.ID.ToString(), video.ContentID);
+
+                Assert.Equal("Name", service.Add(new VideoEntity { Name = name, VideoCode = "code", CultureID = 1 }).Errors.Single().Key);
+                var other = new VideoEntity { Name = name, VideoCode = "code", CultureID = 2 };
+                Assert.False(service.Add(other).HasError);
+                Assert.False(service.Update(video).HasError);
+                service.Publish(video.ID);
+                Assert.True(service.Get(video.ID).IsPublish);
+                service.Remove(video);
+                service.Remove(other);
+                Assert.Equal(new[] { "OnVideoAdding", "OnVideoAdded", "OnVideoAdding", "OnVideoAdded", "OnVideoUpdating", "OnVideoUpdated", "OnVideoPublished",
+                    "OnVideoDeleting", "OnVideoDeleted", "OnVideoDeleting", "OnVideoDeleted" }, recorder.Events);
+            });
+        }
+
+        [Fact]
+        public async Task VideoTypeAdminTreeCreateEditMoveDelete()
+        {
+            var admin = _host.Admin();
+            var root = await _host.AddVideoType(VideoTestHelper.Unique("root"));
+            var a = await _host.AddVideoType("a", root);
+            var b = await _host.AddVideoType("b", root, 1);
+            var c = await _host.AddVideoType("c", root);
+            Assert.Contains($"name=\"ParentID\" value=\"{root}\"", await admin.GetStringAsync($"/VideoType/Create?ParentID={root}"));
+
+            var tree = await (await admin.GetAsync("/VideoType/GetVideoTypeTree")).ReadJson();
+            var node = tree.Single(m => (string)m["id"] == root.ToString());
+            Assert.Equal(new[] { b, a, c }.Select(m => m.ToString()), node["children"].Select(m => (string)m["id"]));
+
+            var moved = await (await admin.PostAsync($"/VideoType/Move?id={c}&parentId={root}&position=0", null)).ReadJson();
+            Assert.Equal(1, (int)moved["status"]);
+            tree = await (await admin.GetAsync("/VideoType/GetVideoTypeTree")).ReadJson();
+            Assert.Equal(new[] { c, b, a }.Select(m => m.ToString()), tree.Single(m => (string)m["id"] == root.ToString())["children"].Select(m => (string)m["id"]));
+            var failed = await (await admin.PostAsync($"/VideoType/Move?id=-5&parentId={root}&position=0", null)).ReadJson();
+            Assert.Equal(2, (int)failed["status"]);
+            Assert.Equal("Video type is not exist", (string)failed["message"]);
+
+            var edited = await admin.PostForm($"/VideoType/Edit/{a}", ("ID", a.ToString()), ("ContentID", a.ToString()), ("CultureID", "1"), ("Title", "a2"), ("ParentID", root.ToString()), ("ActionType", "SaveAndClose"));
+            Assert.Equal("/VideoType", edited.Headers.Location.ToString());
+            _host.InScope(s => Assert.Equal("a2", s.GetRequiredService<IVideoTypeService>().Get(a).Title));
+            Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/VideoType/Select?selected=1")).StatusCode);
+            await admin.PostAsync($"/VideoType/Delete/{a}", null);
+            _host.InScope(s => Assert.Null(s.GetRequiredService<IVideoTypeService>().Get(a)));
+        }
+
+        [Fact]
+        public async Task VideoGalleryAdminAndTitlesFromTheCurrentCulture()
+        {
+            var admin = _host.Admin();
+            var typeId = await _host.AddVideoType(VideoTestHelper.Unique("type"));
+            var videoId = await _host.AddVideo(VideoTestHelper.Unique("video"), typeId);
+            var title = VideoTestHelper.Unique("gallery");
+            var created = await admin.PostForm("/VideoGallery/Create", ("Title", title), ("Status", "1"), ("Videos[0].Video.VideoID", videoId.ToString()), ("Videos[0].Status", "1"), ("ActionType", "Save"));
+            var id = int.Parse(created.Headers.Location.ToString().Split('/').Last());
+            Assert.Contains(title, await admin.GetStringAsync("/VideoGallery"));
+            Assert.Contains(_host.GetVideo(videoId).Title, await admin.GetStringAsync($"/VideoGallery/Edit/{id}"));
+
+            await admin.PostForm($"/VideoGallery/Edit/{id}", ("ID", id.ToString()), ("Title", title + "2"), ("Status", "1"), ("ActionType", "Save"));
+            _host.InScope(s => Assert.Equal(title + "2", s.GetRequiredService<IVideoGalleryService>().Get(id).Title));
+            await admin.PostForm($"/VideoGallery/Edit/{id}", ("ID", id.ToString()), ("ActionType", "Delete"));
+            _host.InScope(s => Assert.Null(s.GetRequiredService<IVideoGalleryService>().Get(id)));
+        }
+
+        [Fact]
+        public async Task VideoApiGetsCreatesPublishesAndDeletes()
+        {
+            var admin = _host.Admin();
+            var anonymous = _host.Anonymous();
+            var typeId = await _host.AddVideoType(VideoTestHelper.Unique("type"));
+            var name = VideoTestHelper.Unique("api");
+            var file = VideoTestHelper.Unique("upload") + ".txt";
+            object Body(int[] types) => new { Video = new { Title = "api", Name = name, VideoUrl = "/a.mp4", CultureID = 1, VideoTypeIDs = types }, Files = new[] { new { FileName = "/video-tests/" + file, Content = "aGk=" } } };
+
+            var refused = await admin.SendJson(HttpMethod.Post, "/api/video/Create", Body(new[] { -1 }));
+            Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+            Assert.Equal("VideoTypeID", (string)(await refused.ReadJson())["errors"][0]["key"]);
+            var webRoot = _host.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath ?? "wwwroot";
+            Assert.False(File.Exists(Path.Combine(webRoot, "video-tests", file)));
+            Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.SendJson(HttpMethod.Post, "/api/video/Create", Body(new[] { typeId }))).StatusCode);
+
+            Assert.Equal(HttpStatusCode.OK, (await admin.SendJson(HttpMethod.Post, "/api/video/Create", Body(new[] { typeId }))).StatusCode);
+            Assert.Equal("hi", File.ReadAllText(Path.Combine(webRoot, "video-tests", file)));
+            File.Delete(Path.Combine(webRoot, "video-tests", file));
+            var video = await (await admin.GetAsync($"/api/video/GetByName/{name}")).ReadJson();
+            var id = (int)video["id"];
+            Assert.Equal(HttpStatusCode.NotFound, (await anonymous.GetAsync($"/api/video/Get/{id}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await anonymous.GetAsync($"/api/video/GetByName/en/{name}")).StatusCode);
+
+            Assert.Equal(HttpStatusCode.OK, (await admin.PutAsync($"/api/video/Publish/{id}", null)).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsync("/api/video/Publish/-1", null)).StatusCode);
+            Assert.Equal(name, (string)(await (await anonymous.GetAsync($"/api/video/Get/en/{id}")).ReadJson())["name"]);
+            Assert.Equal(HttpStatusCode.OK, (await anonymous.GetAsync($"/api/video/GetByName/en/{name}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await anonymous.GetAsync($"/api/video/GetByName/{name}x")).StatusCode);
+
+            var update = new { Video = new { ID = id, ContentID = id.ToString(), Title = "updated", Name = name, VideoUrl = "/a.mp4", CultureID = 1, IsPublish = true, VideoTypeIDs = new[] { typeId } } };
+            Assert.Equal(HttpStatusCode.OK, (await admin.SendJson(HttpMethod.Put, "/api/video/Update", update)).StatusCode);
+            Assert.Equal("updated", _host.GetVideo(id).Title);
+            Assert.Equal(HttpStatusCode.OK, (await admin.DeleteAsync($"/api/video/Delete/{id}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"/api/video/Get/{id}")).StatusCode);
+        }
+
+        [Fact]
+        public void VideoTypeApiServiceChecksTheParent()
+        {
+            _host.InScope(s =>
+            {
+                var api = s.GetRequiredService<IVideoTypeApiService>();
+                var name = VideoTestHelper.Unique("type");
+                var orphan = api.Create(new VideoType { Title = name, Name = name, ParentID = -1, CultureID = 1 });
+                Assert.Equal("Parent is not exist", orphan.Errors.Single().Message);
+                var parent = new VideoType { Title = name, Name = name, CultureID = 1 };
+                Assert.False(api.Create(parent).HasError);
+                var child = new VideoType { Title = name + "c", Name = name + "c", ParentID = parent.ID, CultureID = 1 };
+                Assert.False(api.Create(child).HasError);
+                child.ParentID = -1;
+                Assert.True(api.Update(child).HasError);
+                Assert.Equal(parent.ID, api.GetByName(name + "c", 1).ParentID);
+                Assert.Equal(name, api.Get(parent.ID, 1).Name);
+                api.Delete(child.ID);
+                Assert.Null(api.Get(child.ID, 1));
+            });
+        }
+
+        [Fact]
+        public async Task IntegratedQueriesAnswerByProviderName()
+        {
+            var admin = _host.Admin();
+            var typeName = VideoTestHelper.Unique("type");
+            var typeId = await _host.AddVideoType(typeName);
+            var name = VideoTestHelper.Unique("video");
+            await _host.AddVideo(name, typeId);
+            var gallery = VideoTestHelper.Unique("gallery");
+            await admin.PostForm("/VideoGallery/Create", ("Title", gallery), ("Status", "1"), ("ActionType", "Save"));
+
+            Assert.Contains((await (await admin.GetAsync("/IntegratedQuery/Videos")).ReadJson()), m => (string)m["name"] == name);
+            Assert.Contains((await (await admin.GetAsync("/IntegratedQuery/VideoTypes")).ReadJson()), m => (string)m["name"] == typeName);
+            Assert.Contains((await (await admin.GetAsync("/IntegratedQuery/VideoGalleries")).ReadJson()), m => (string)m["title"] == gallery);
+            Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/IntegratedQuery/Nothing")).StatusCode);
+        }
+    }
+}
