@@ -12,7 +12,7 @@ namespace ALDAVAN.Search.Service.Analyzers
     /// Each instance owns one index directory, named from its cultures joined by "_", plus a lazily
     /// created analyzer and a shared reader.
     /// </summary>
-    public abstract class AnalyzerBase : IAnalyzer
+    public abstract partial class AnalyzerBase : IAnalyzer
     {
         /// <summary>
         /// These locks are static, so creation is serialized across all analyzer instances, not per
@@ -25,7 +25,7 @@ namespace ALDAVAN.Search.Service.Analyzers
         private Lucene.Net.Analysis.Analyzer _analyzer = null;
         private IndexReader _indexReader = null;
         private DateTime _lastReOpen = DateTime.MinValue;
-        private const int _reOpenMinutes = 1;
+        private const int _reOpenMinutes = 0;
         public abstract string[] SupportedCulture
         {
             get;
@@ -99,11 +99,11 @@ namespace ALDAVAN.Search.Service.Analyzers
                     return null;
                 }
             }
-            // A stale reader is reopened at most once a minute. Until then, searches may miss
-            // recent writes.
+            // A stale reader is reopened as soon as the index changed, so a search sees the
+            // latest commit.
             if (!(_indexReader as DirectoryReader).IsCurrent())
             {
-                if ((DateTime.Now - _lastReOpen).TotalMinutes > _reOpenMinutes)
+                if ((DateTime.Now - _lastReOpen).TotalMinutes >= _reOpenMinutes)
                 {
                     lock (_readerCreattingLock)
                     {
@@ -124,30 +124,6 @@ namespace ALDAVAN.Search.Service.Analyzers
                 }
             }
             return _indexReader;
-        }
-
-        /// <summary>
-        /// Returns a new writer on every call, and the caller must dispose it. Lucene allows one
-        /// open writer per directory, so concurrent calls fail on the write lock.
-        /// </summary>
-        public IndexWriter GetIndexWriter()
-        {
-            var dir = GetDirectory();
-            var analyzer = GetAnalyzer();
-            var iwConfig = new IndexWriterConfig(LuceneVersion.LUCENE_48, analyzer);
-            return new IndexWriter(dir, iwConfig);
-        }
-
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-        protected virtual void Dispose(bool disposing)
-        {
-            _FSDirectory?.Dispose();
-            _indexReader?.Dispose();
-            _analyzer?.Dispose();
         }
     }
 }

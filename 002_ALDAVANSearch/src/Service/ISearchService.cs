@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using ALDAVAN.Search.Models;
+
+namespace ALDAVAN.Search.Service
+{
+    public interface ISearchService
+    {
+        void Index(WebPage webPage);
+        void Remove(WebPage webPage);
+        IEnumerable<WebPage> Search(string host, string q, Pagin pagin);
+        List<string> ParseKeyWords(string q);
+        IEnumerable<WebPage> GetByUrlStartsWith(string host, string path);
+    }
+}
