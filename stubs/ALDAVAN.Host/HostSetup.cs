@@ -41,6 +41,7 @@ namespace ALDAVAN
             services.AddScoped<IPageService, PageService>();
             services.AddScoped<IWidgetBasePartService, WidgetBasePartService>();
             services.AddScoped<IWidgetActivator, WidgetActivator>();
+            services.AddArticleAndProduct();
             var permissions = new PermissionRegistry();
             services.AddSingleton(permissions);
             var mvc = services.AddControllersWithViews().AddNewtonsoftJson();

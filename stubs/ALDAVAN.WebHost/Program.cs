@@ -12,6 +12,7 @@ namespace ALDAVAN.WebHost
             var builder = WebApplication.CreateBuilder(args);
             var plugins = new PluginBase[]
             {
+                new ALDAVAN.Search.SearchPlug(),
             };
             builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation();
             var app = builder.Build();

@@ -5,16 +5,13 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using ALDAVAN.Filter;
-using ALDAVAN.Router;
 using ALDAVAN.Search.Models;
 using ALDAVAN.Search.Service;
-using ALDAVAN.Site;
 using ALDAVAN.Widget;
 using Easy.Extend;
 using Easy.MetaData;
 using Easy.Mvc.Authorize;
 using Easy.Mvc.Controllers;
-using Easy.Mvc.ExceptionHandling;
 
 namespace ALDAVAN.Search.Controllers
 {

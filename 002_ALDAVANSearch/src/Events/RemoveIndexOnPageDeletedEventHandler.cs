@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ALDAVAN.Event;
 using ALDAVAN.Page;
 using ALDAVAN.Search.Service;
-using Easy.Enums;
 
 namespace ALDAVAN.Search.Events
 {

@@ -1,7 +1,6 @@
 using Easy.Extend;
 using Easy.Models;
 using Easy.MetaData;
-using Easy.ModelValid;
 
 namespace ALDAVAN.Search.Models
 {

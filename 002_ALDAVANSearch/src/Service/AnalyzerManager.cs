@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Easy.Extend;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using ALDAVAN.Search.Service.Analyzers;
 
 namespace ALDAVAN.Search.Service
@@ -16,10 +18,10 @@ namespace ALDAVAN.Search.Service
     {
         private const string DefaultCulture = "en-US";
         private readonly ConcurrentDictionary<string, IAnalyzer> _analyzers = new ConcurrentDictionary<string, IAnalyzer>(StringComparer.OrdinalIgnoreCase);
-        private readonly IApplicationContextAccessor _applicationContextAccessor;
-        public AnalyzerManager(IApplicationContextAccessor applicationContextAccessor)
+        private readonly IHttpContextAccessor _httpContextAccessor;
+        public AnalyzerManager(IHttpContextAccessor httpContextAccessor)
         {
-            _applicationContextAccessor = applicationContextAccessor;
+            _httpContextAccessor = httpContextAccessor;
         }
 
         /// <summary>
@@ -27,7 +29,8 @@ namespace ALDAVAN.Search.Service
         /// </summary>
         public IAnalyzer Get()
         {
-            return Get(_applicationContextAccessor.Current?.CurrentCulture?.CultureCode);
+            var applicationContextAccessor = _httpContextAccessor.HttpContext?.RequestServices.GetService<IApplicationContextAccessor>();
+            return Get(applicationContextAccessor?.Current.CurrentCulture?.CultureCode);
         }
 
         public IAnalyzer Get(string culture)
