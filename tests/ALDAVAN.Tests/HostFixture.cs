@@ -3,6 +3,7 @@ using System.IO;
 using System.Net.Http;
 using ALDAVAN.WebHost;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace ALDAVAN.Tests
@@ -19,6 +20,8 @@ namespace ALDAVAN.Tests
             builder.UseSetting("ConnectionStrings:DefaultConnection", "Data Source=" + Path.Combine(Folder, "test.db"));
             builder.UseSetting("Admin:Token", AdminToken);
             builder.UseSetting("Plugins:Path", Path.Combine(Folder, "Plugins"));
+            // HttpClients from the factory (the Search crawler's) reach this in-memory server.
+            builder.ConfigureServices(services => services.ConfigureAll<Microsoft.Extensions.Http.HttpClientFactoryOptions>(o => o.HttpMessageHandlerBuilderActions.Add(b => b.PrimaryHandler = Server.CreateHandler())));
         }
 
         public HttpClient Admin()

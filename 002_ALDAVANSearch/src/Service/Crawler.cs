@@ -35,10 +35,17 @@ namespace ALDAVAN.Search.Service
             var content = await response.Content.ReadAsStringAsync();
             if (response.Content.Headers.ContentType?.MediaType?.EndsWith("xml") ?? false)
             {
-                // A sitemap (or sitemap index): every <loc> is crawled in turn.
+                // A sitemap (or sitemap index): every <loc> is crawled in turn; a page that fails
+                // is skipped.
                 foreach (var loc in XDocument.Parse(content).Descendants().Where(m => m.Name.LocalName == "loc"))
                 {
-                    results.AddRange(await CrawlPageAsync(host, loc.Value.Trim()));
+                    try
+                    {
+                        results.AddRange(await CrawlPageAsync(host, loc.Value.Trim()));
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
                 return results;
             }
