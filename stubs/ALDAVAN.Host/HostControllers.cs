@@ -93,9 +93,11 @@ namespace ALDAVAN.Controllers
         private readonly IWidgetActivator _widgetActivator;
         private readonly IEventManager _eventManager;
         private readonly ISignals _signals;
+        private readonly IApplicationContextAccessor _applicationContextAccessor;
 
-        public HostAdminController(IPageService pageService, IWidgetBasePartService widgetBasePartService, IWidgetActivator widgetActivator, IEventManager eventManager, ISignals signals)
+        public HostAdminController(IPageService pageService, IWidgetBasePartService widgetBasePartService, IWidgetActivator widgetActivator, IEventManager eventManager, ISignals signals, IApplicationContextAccessor applicationContextAccessor)
         {
+            _applicationContextAccessor = applicationContextAccessor;
             _pageService = pageService;
             _widgetBasePartService = widgetBasePartService;
             _widgetActivator = widgetActivator;
@@ -114,6 +116,10 @@ namespace ALDAVAN.Controllers
         public IActionResult AddPage([FromBody] PageEntity page)
         {
             page.ID = Guid.NewGuid().ToString("N");
+            if (page.CultureID == 0)
+            {
+                page.CultureID = _applicationContextAccessor.Current.CurrentCulture.CultureID;
+            }
             page.Url = Easy.Helper.Url.ToVirtualPath(page.Url);
             var result = _pageService.Add(page);
             return result.HasError ? BadRequest(result) : Json(page);
