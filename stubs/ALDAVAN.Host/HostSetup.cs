@@ -42,6 +42,7 @@ namespace ALDAVAN
             services.AddScoped<IWidgetBasePartService, WidgetBasePartService>();
             services.AddScoped<IWidgetActivator, WidgetActivator>();
             services.AddVideoHostParts();
+            services.AddArticleAndProduct();
             var permissions = new PermissionRegistry();
             services.AddSingleton(permissions);
             var mvc = services.AddControllersWithViews().AddNewtonsoftJson();
@@ -74,7 +75,7 @@ namespace ALDAVAN
             app.UseMiddleware<AdminTokenSignInMiddleware>();
             app.MapControllers();
             app.MapControllerRoute("default", "{controller=Home}/{action=Index}/{id?}");
-            app.MapFallbackToController("Index", "Page");
+            app.MapFallbackToController("{**path}", "Index", "Page");
         }
     }
 }
