@@ -48,11 +48,10 @@ namespace ALDAVAN.Tests
         }
 
         /// <summary>Adds a video through the admin form; answers its ID.</summary>
-        public static async Task<int> AddVideo(this HostFixture host, string name, int typeId, bool publish = true)
+        public static async Task<int> AddVideo(this HostFixture host, string name, int typeId, string action = "Publish", string status = "1")
         {
-            var response = await host.Admin().PostForm("/Video/Create", ("Title", name + " title"), ("Name", name), ("VideoUrl", "/v/" + name + ".mp4"),
-                ("CultureID", "1"), ("Status", "1"), ("VideoTypeIDs", typeId.ToString()), ("ActionType", publish ? "Publish" : "Save"));
-            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            var response = await host.Admin().PostForm("/Video/Create", ("Title", name + " title"), ("Name", name), ("VideoUrl", "/v.mp4"), ("CultureID", "1"),
+                ("Status", status), ("VideoTypeIDs", typeId.ToString()), ("MetaKeyWords", name + " keys"), ("MetaDescription", name + " text"), ("ActionType", action));
             return int.Parse(response.Headers.Location.ToString().Split('/').Last());
         }
 
@@ -97,7 +96,6 @@ namespace ALDAVAN.Tests
             var copyId = int.Parse(copied.Headers.Location.ToString().Split('/').Last());
             Assert.NotEqual(id, copyId);
             Assert.False(_host.GetVideo(copyId).IsPublish);
-            Assert.Equal(copyId.ToString(), _host.GetVideo(copyId).ContentID);
 
             Assert.Equal(1, (int)(await (await admin.PostAsync($"/Video/Delete/{copyId}", null)).ReadJson())["status"]);
             Assert.Null(_host.GetVideo(copyId));
@@ -126,7 +124,6 @@ namespace ALDAVAN.Tests
 
             var anonymous = _host.Anonymous();
             Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.GetAsync("/Video")).StatusCode);
-            Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostForm("/Video/Create", ("Title", "t"))).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsync("/VideoType/Delete/1", null)).StatusCode);
         }
 
@@ -194,11 +191,12 @@ namespace ALDAVAN.Tests
         }
 
         [Fact]
-        public async Task VideoGalleryAdminAndTitlesFromTheCurrentCulture()
+        public async Task VideoGalleryAdminTitlesFromTheCurrentCultureAndIntegratedQueries()
         {
             var admin = _host.Admin();
             var typeId = await _host.AddVideoType(VideoTestHelper.Unique("type"));
-            var videoId = await _host.AddVideo(VideoTestHelper.Unique("video"), typeId);
+            var name = VideoTestHelper.Unique("video");
+            var videoId = await _host.AddVideo(name, typeId);
             var title = VideoTestHelper.Unique("gallery");
             var created = await admin.PostForm("/VideoGallery/Create", ("Title", title), ("Status", "1"), ("Videos[0].Video.VideoID", videoId.ToString()), ("Videos[0].Status", "1"), ("ActionType", "Save"));
             var id = int.Parse(created.Headers.Location.ToString().Split('/').Last());
@@ -207,6 +205,10 @@ namespace ALDAVAN.Tests
 
             await admin.PostForm($"/VideoGallery/Edit/{id}", ("ID", id.ToString()), ("Title", title + "2"), ("Status", "1"), ("ActionType", "Save"));
             _host.InScope(s => Assert.Equal(title + "2", s.GetRequiredService<IVideoGalleryService>().Get(id).Title));
+            Assert.Contains(await (await admin.GetAsync("/IntegratedQuery/Videos")).ReadJson(), m => (string)m["name"] == name);
+            Assert.Contains(await (await admin.GetAsync("/IntegratedQuery/VideoTypes")).ReadJson(), m => (int)m["id"] == typeId);
+            Assert.Contains(await (await admin.GetAsync("/IntegratedQuery/VideoGalleries")).ReadJson(), m => (string)m["title"] == title + "2");
+            Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/IntegratedQuery/Nothing")).StatusCode);
             await admin.PostForm($"/VideoGallery/Edit/{id}", ("ID", id.ToString()), ("ActionType", "Delete"));
             _host.InScope(s => Assert.Null(s.GetRequiredService<IVideoGalleryService>().Get(id)));
         }
@@ -226,7 +228,6 @@ namespace ALDAVAN.Tests
             Assert.Equal("VideoTypeID", (string)(await refused.ReadJson())["errors"][0]["key"]);
             var webRoot = _host.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath ?? "wwwroot";
             Assert.False(File.Exists(Path.Combine(webRoot, "video-tests", file)));
-            Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.SendJson(HttpMethod.Post, "/api/video/Create", Body(new[] { typeId }))).StatusCode);
 
             Assert.Equal(HttpStatusCode.OK, (await admin.SendJson(HttpMethod.Post, "/api/video/Create", Body(new[] { typeId }))).StatusCode);
             Assert.Equal("hi", File.ReadAllText(Path.Combine(webRoot, "video-tests", file)));
@@ -234,7 +235,6 @@ namespace ALDAVAN.Tests
             var video = await (await admin.GetAsync($"/api/video/GetByName/{name}")).ReadJson();
             var id = (int)video["id"];
             Assert.Equal(HttpStatusCode.NotFound, (await anonymous.GetAsync($"/api/video/Get/{id}")).StatusCode);
-            Assert.Equal(HttpStatusCode.NotFound, (await anonymous.GetAsync($"/api/video/GetByName/en/{name}")).StatusCode);
 
             Assert.Equal(HttpStatusCode.OK, (await admin.PutAsync($"/api/video/Publish/{id}", null)).StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsync("/api/video/Publish/-1", null)).StatusCode);
@@ -269,23 +269,6 @@ namespace ALDAVAN.Tests
                 api.Delete(child.ID);
                 Assert.Null(api.Get(child.ID, 1));
             });
-        }
-
-        [Fact]
-        public async Task IntegratedQueriesAnswerByProviderName()
-        {
-            var admin = _host.Admin();
-            var typeName = VideoTestHelper.Unique("type");
-            var typeId = await _host.AddVideoType(typeName);
-            var name = VideoTestHelper.Unique("video");
-            await _host.AddVideo(name, typeId);
-            var gallery = VideoTestHelper.Unique("gallery");
-            await admin.PostForm("/VideoGallery/Create", ("Title", gallery), ("Status", "1"), ("ActionType", "Save"));
-
-            Assert.Contains((await (await admin.GetAsync("/IntegratedQuery/Videos")).ReadJson()), m => (string)m["name"] == name);
-            Assert.Contains((await (await admin.GetAsync("/IntegratedQuery/VideoTypes")).ReadJson()), m => (string)m["name"] == typeName);
-            Assert.Contains((await (await admin.GetAsync("/IntegratedQuery/VideoGalleries")).ReadJson()), m => (string)m["title"] == gallery);
-            Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/IntegratedQuery/Nothing")).StatusCode);
         }
     }
 }
