@@ -88,6 +88,9 @@ namespace ALDAVAN.Tests
             var edit = await admin.PostForm($"/Video/Edit/{id}?ReturnUrl=/Video/Select", ("ID", id.ToString()), ("ContentID", id.ToString()), ("CultureID", "1"),
                 ("Title", "changed"), ("Name", name), ("VideoUrl", "/v/x.mp4"), ("Status", "1"), ("VideoTypeIDs", typeId.ToString()), ("ActionType", "Save"));
             Assert.Equal("/Video/Select", edit.Headers.Location.ToString());
+            var away = await admin.PostForm($"/Video/Edit/{id}?ReturnUrl=http://elsewhere.example/", ("ID", id.ToString()), ("ContentID", id.ToString()), ("CultureID", "1"),
+                ("Title", "changed"), ("Name", name), ("VideoUrl", "/v/x.mp4"), ("Status", "1"), ("VideoTypeIDs", typeId.ToString()), ("ActionType", "Save"));
+            Assert.Equal($"/Video/Edit/{id}", away.Headers.Location.ToString());
             Assert.Equal("changed", _host.GetVideo(id).Title);
 
             var copy = await admin.GetStringAsync($"/Video/Copy/{id}");
