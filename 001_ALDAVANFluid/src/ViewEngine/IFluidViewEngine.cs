@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Mvc.ViewEngines;
+
+namespace ALDAVAN.Fluid.ViewEngine
+{
+    public interface IFluidViewEngine : IViewEngine
+    {
+    }
+}
