@@ -41,7 +41,7 @@ namespace ALDAVAN.Fluid
             services.Configure<ViewEngineOptions>(configuration.GetSection("ViewEngineOptions"));
             services.AddTransient<IConfigureOptions<FluidViewEngineOptions>, FluidViewEngineOptionsSetup>();
             services.AddTransient<IConfigureOptions<MvcViewOptions>, FluidMvcViewOptionsSetup>();
-            services.AddTransient<IConfigureOptions<MvcViewOptions>, FluidTemplateViewEngineSetup>();
+            services.AddOptions<MvcViewOptions>().Configure<FluidTemplateViewEngine>((options, engine) => options.ViewEngines.Add(engine));
             services.Configure<RazorViewEngineOptions>(options => options.ViewLocationExpanders.Add(new ThemeViewLocationExpander()));
 
             services.RegistEvent<ExtendableWidgetAuditTrailEventHandler>("ALDAVAN.Events.OnWidgetUpdating");

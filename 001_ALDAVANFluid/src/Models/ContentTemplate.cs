@@ -6,6 +6,7 @@ namespace ALDAVAN.Fluid.Models
 {
     /// <summary>
     /// Liquid text, compiled under "FluidView-{ID}", the name a widget part gives as its PartialView.
+    /// ApplyTo is the view the template stands in for (the widget's own view when made online).
     /// </summary>
     [DataTable("CMS_ContentTemplate")]
     public class ContentTemplate : EditorEntity
@@ -13,5 +14,6 @@ namespace ALDAVAN.Fluid.Models
         [Key]
         public int ID { get; set; }
         public string Template { get; set; }
+        public string ApplyTo { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using Easy;
 using Easy.Constant;
+using Easy.Extend;
 using Easy.RepositoryPattern;
 using System;
 using ALDAVAN.Fluid.Models;
