@@ -41,7 +41,9 @@ namespace ALDAVAN
             services.AddScoped<IPageService, PageService>();
             services.AddScoped<IWidgetBasePartService, WidgetBasePartService>();
             services.AddScoped<IWidgetActivator, WidgetActivator>();
+            services.AddScoped<Easy.AuditTrail.IAuditTrailService, Easy.AuditTrail.AuditTrailService>();
             var permissions = new PermissionRegistry();
+            permissions.Permissions.Add("Page_Manage");
             services.AddSingleton(permissions);
             var mvc = services.AddControllersWithViews().AddNewtonsoftJson();
             mvc.AddApplicationPart(typeof(CMSHostExtend).Assembly);

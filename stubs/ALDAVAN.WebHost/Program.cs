@@ -12,6 +12,7 @@ namespace ALDAVAN.WebHost
             var builder = WebApplication.CreateBuilder(args);
             var plugins = new PluginBase[]
             {
+                new ALDAVAN.Fluid.FluidPlug(),
             };
             builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation();
             var app = builder.Build();
