@@ -1,7 +1,9 @@
 // Stand-in start of the CMS web site: registers the host stand-in, creates the plug-ins and lets
 // each configure its services, then creates the schema and maps the routes.
+using System;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
 
 namespace ALDAVAN.WebHost
 {
@@ -14,7 +16,8 @@ namespace ALDAVAN.WebHost
             {
                 new ALDAVAN.Fluid.FluidPlug(),
             };
-            builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation();
+            builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation(options =>
+                options.FileProviders.Add(new PhysicalFileProvider(AppContext.BaseDirectory)));
             var app = builder.Build();
             app.UseCMSHost();
             app.Run();
