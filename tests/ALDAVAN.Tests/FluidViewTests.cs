@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -17,7 +16,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Abstractions;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Mvc.Razor.RuntimeCompilation;
-using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.AspNetCore.TestHost;
@@ -166,7 +164,7 @@ namespace ALDAVAN.Tests
         public void ThemeLocationFormatsCoverTheThemeTheAreaTheControllerAndForLiquidTheSharedFolder()
         {
             var formats = Use<IThemeViewLocationFormatService, string[]>(s => s.GetViewLocationFormats(".liquid").ToArray());
-            Assert.Equal(new[] { "/wwwroot/themes/Default/Views/{0}.liquid", "/wwwroot/themes/Default/Views/{2}/{1}/{0}.liquid", "/wwwroot/themes/Default/Views/{1}/{0}.liquid", "/wwwroot/themes/Shared/Views/{0}.liquid" }, formats);
+            Assert.Equal(new[] { "Default/Views/{0}", "Default/Views/{2}/{1}/{0}", "Default/Views/{1}/{0}", "Shared/Views/{0}" }.Select(m => $"/wwwroot/themes/{m}.liquid"), formats);
             Assert.Equal(3, Use<IThemeViewLocationFormatService, int>(s => s.GetViewLocationFormats(".cshtml").Count()));
         }
 
