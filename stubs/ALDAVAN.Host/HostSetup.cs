@@ -42,6 +42,7 @@ namespace ALDAVAN
             services.AddScoped<IWidgetBasePartService, WidgetBasePartService>();
             services.AddScoped<IWidgetActivator, WidgetActivator>();
             services.AddScoped<Easy.AuditTrail.IAuditTrailService, Easy.AuditTrail.AuditTrailService>();
+            services.AddArticleAndProduct();
             var permissions = new PermissionRegistry();
             permissions.Permissions.Add("Page_Manage");
             services.AddSingleton(permissions);

@@ -15,6 +15,7 @@ namespace ALDAVAN.WebHost
             var plugins = new PluginBase[]
             {
                 new ALDAVAN.Fluid.FluidPlug(),
+                new ALDAVAN.Search.SearchPlug(),
             };
             builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation(options =>
                 options.FileProviders.Add(new PhysicalFileProvider(AppContext.BaseDirectory)));
