@@ -42,8 +42,10 @@ namespace ALDAVAN
             services.AddScoped<IWidgetBasePartService, WidgetBasePartService>();
             services.AddScoped<IWidgetActivator, WidgetActivator>();
             services.AddVideoHostParts();
+            services.AddScoped<Easy.AuditTrail.IAuditTrailService, Easy.AuditTrail.AuditTrailService>();
             services.AddArticleAndProduct();
             var permissions = new PermissionRegistry();
+            permissions.Permissions.Add("Page_Manage");
             services.AddSingleton(permissions);
             var mvc = services.AddControllersWithViews().AddNewtonsoftJson();
             mvc.AddApplicationPart(typeof(CMSHostExtend).Assembly);

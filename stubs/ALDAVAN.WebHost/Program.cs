@@ -1,7 +1,9 @@
 // Stand-in start of the CMS web site: registers the host stand-in, creates the plug-ins and lets
 // each configure its services, then creates the schema and maps the routes.
+using System;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
 
 namespace ALDAVAN.WebHost
 {
@@ -12,10 +14,12 @@ namespace ALDAVAN.WebHost
             var builder = WebApplication.CreateBuilder(args);
             var plugins = new PluginBase[]
             {
+                new ALDAVAN.Fluid.FluidPlug(),
                 new ALDAVAN.Search.SearchPlug(),
                 new ALDAVAN.Video.VideoPlug(),
             };
-            builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation();
+            builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation(options =>
+                options.FileProviders.Add(new PhysicalFileProvider(AppContext.BaseDirectory)));
             var app = builder.Build();
             app.UseCMSHost();
             app.Run();
