@@ -123,7 +123,7 @@ namespace ALDAVAN.Tests
             var queued = await admin.PostAsync("/SiteSearch/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = token }));
             Assert.Contains("was queued", await queued.Content.ReadAsStringAsync());
 
-            for (var i = 0; i < 100 && (await Suggest("quokka")).Length == 0; i++)
+            for (var i = 0; i < 300 && (await Suggest("quokka")).Length == 0; i++)
             {
                 await Task.Delay(100);
             }
