@@ -216,6 +216,12 @@ namespace Easy.Cache
         public void Remove(string key) => _memoryCache.Remove(typeof(T).FullName + key);
     }
 
+    public static class CacheEntryExtend
+    {
+        public static ICacheEntry AddExpirationToken(this ICacheEntry entry, IChangeToken token)
+            => CacheEntryExtensions.AddExpirationToken(entry, token);
+    }
+
     public interface ISignals
     {
         IChangeToken When(string name);

@@ -1,6 +1,6 @@
 // Stand-in for the CMS host's parts that the Video plug-in calls beyond the core: integrated
-// queries answered by provider name, API files, extend field values, jsTree nodes, cache expiry tokens and the "lang"
-// route constraint, and the SEO keywords of a content item.
+// queries answered by provider name, API files, extend field values, jsTree nodes and the "lang" route
+// constraint, and the SEO keywords of a content item.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -185,15 +185,6 @@ namespace Easy.ViewPort.jsTree
             List<Node> Children(string parent) => byParent[parent].Select(m => new Node { ID = id(m), Text = text(m), Children = Children(id(m)) }).ToList();
             return Children(rootId);
         }
-    }
-}
-
-namespace Easy.Cache
-{
-    public static class CacheEntryExtend
-    {
-        public static Microsoft.Extensions.Caching.Memory.ICacheEntry AddExpirationToken(this Microsoft.Extensions.Caching.Memory.ICacheEntry entry, Microsoft.Extensions.Primitives.IChangeToken token)
-            => Microsoft.Extensions.Caching.Memory.CacheEntryExtensions.AddExpirationToken(entry, token);
     }
 }
 
