@@ -80,7 +80,7 @@ namespace ALDAVAN.Controllers
                 }
                 widgets.Add(new WidgetViewModel { PartialView = widget.PartialView, Model = model });
             }
-            return View("~/Views/Page/Index.cshtml", new PageViewModel { Page = page, Widgets = widgets });
+            return View(new PageViewModel { Page = page, Widgets = widgets });
         }
     }
 

@@ -187,7 +187,6 @@ namespace Easy.RepositoryPattern
         protected void SaveChanges()
         {
             DbContext.SaveChanges();
-            DbContext.ChangeTracker.Clear();
         }
     }
 }
@@ -199,6 +198,14 @@ namespace ALDAVAN
         public CMSDbContext(DbContextOptions<CMSDbContext> options) : base(options)
         {
             ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
+        }
+
+        /// <summary>Forgets what it saved, also for a plug-in that attaches and saves through the context itself.</summary>
+        public override int SaveChanges(bool acceptAllChangesOnSuccess)
+        {
+            var count = base.SaveChanges(acceptAllChangesOnSuccess);
+            ChangeTracker.Clear();
+            return count;
         }
 
         public DbSet<ALDAVAN.Page.PageEntity> Page { get; set; }

@@ -231,6 +231,8 @@ namespace ALDAVAN.Widget
             var item = Get(widget.ID);
             if (item != null)
             {
+                // The base part's view wins: a widget template online changes only the base part.
+                item.PartialView = (widget as WidgetBasePart ?? WidgetBasePartService.Get(widget.ID))?.PartialView ?? item.PartialView;
                 FulfillRelation(item);
             }
             return item;

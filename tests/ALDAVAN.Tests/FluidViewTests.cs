@@ -102,6 +102,18 @@ namespace ALDAVAN.Tests
         }
 
         [Fact]
+        public async Task PublishedPagesShowTheirWidgetsWithTheSwitchOn()
+        {
+            var admin = _liquid.Admin();
+            var pageId = (string)JObject.Parse(await (await admin.PostAsync("/HostAdmin/AddPage", new StringContent("{\"Url\":\"/find\"}", Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync())["id"];
+            await admin.PostAsync($"/HostAdmin/PublishPage/{pageId}", null);
+            var widget = new { ViewModelTypeName = typeof(Search.Models.SearchWidget).FullName, ServiceTypeName = typeof(Search.Service.SearchWidgetService).FullName, AssemblyName = "ALDAVAN.Search", PageId = pageId, PartialView = "Widget.Search" };
+            await admin.PostAsync("/HostAdmin/AddWidget", new StringContent(JsonConvert.SerializeObject(widget), Encoding.UTF8, "application/json"));
+
+            Assert.Contains("<form method=\"get\" action=\"/SiteSearch/Search\">", await _liquid.Anonymous().GetStringAsync("/find"));
+        }
+
+        [Fact]
         public async Task LiquidViewsSeeTheFirstPaginationOfTheModelAndTheModelState()
         {
             using (var scope = _liquid.Services.CreateScope())

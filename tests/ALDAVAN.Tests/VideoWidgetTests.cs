@@ -125,6 +125,40 @@ namespace ALDAVAN.Tests
         }
 
         [Fact]
+        public async Task OneVideoInADetailAndASpecialDetailWidgetIsCountedTwice()
+        {
+            var name = VideoTestHelper.Unique("both");
+            var id = await _host.AddVideo(name, await _host.AddVideoType(VideoTestHelper.Unique("type")));
+            var path = "/" + VideoTestHelper.Unique("f");
+            var page = await AddPage(path);
+            await AddWidget("VideoDetailWidget", page, new { });
+            await AddWidget("VideoSpecialDetailWidget", page, new { VideoId = id });
+
+            var html = await _host.Anonymous().GetStringAsync($"{path}/{name}.html");
+            Assert.Contains("class=\"video-detail\"", html);
+            Assert.Contains($"<h2>{name} title</h2>", html);
+            Assert.Equal(2, _host.GetVideo(id).Counter);
+        }
+
+        [Fact]
+        public async Task WidgetTemplatesOnlineShowOnWidgetsWithTheirOwnTable()
+        {
+            var name = VideoTestHelper.Unique("online");
+            await _host.AddVideo(name, await _host.AddVideoType(VideoTestHelper.Unique("type")));
+            var path = "/" + VideoTestHelper.Unique("o");
+            var widget = await AddWidget("VideoDetailWidget", await AddPage(path), new { });
+            async Task<string> PartialView() => (string)(await (await _admin.GetAsync("/HostAdmin/GetWidget/" + widget)).ReadJson())["partialView"];
+
+            await _admin.PostForm("/ContentTemplate/EditOnline", ("widgetId", widget), ("Title", "Online"), ("Template", "<em>Liquid {{ Model.Current.Title }}</em>"));
+            Assert.StartsWith("FluidView-", await PartialView());
+            Assert.Contains($"<em>Liquid {name} title</em>", await _host.Anonymous().GetStringAsync($"{path}/{name}.html"));
+
+            Assert.Equal("true", await _admin.GetStringAsync($"/ContentTemplate/ResetTemplate?widgetId={widget}"));
+            Assert.Equal("Widget.VideoDetail", await PartialView());
+            Assert.DoesNotContain("<em>Liquid", await _host.Anonymous().GetStringAsync($"{path}/{name}.html"));
+        }
+
+        [Fact]
         public async Task TopListTypeAndGalleryWidgetsOnAPage()
         {
             var typeName = VideoTestHelper.Unique("type");
