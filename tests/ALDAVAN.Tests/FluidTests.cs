@@ -127,6 +127,22 @@ namespace ALDAVAN.Tests
         }
 
         [Fact]
+        public async Task ATemplateKeepsApplyToOnItsFormsSoTheResetGivesTheWidgetItsView()
+        {
+            var admin = _host.Admin();
+            var part = new WidgetBasePart { ID = Guid.NewGuid().ToString("N"), Title = "Own", PartialView = "Widget.Own" };
+            Use<IWidgetBasePartService, object>(s => s.Add(part));
+            await admin.Submit($"/ContentTemplate/EditOnline?widgetId={part.ID}", "/ContentTemplate/EditOnline", ("Template", "online"));
+            var id = int.Parse(Use<IWidgetBasePartService, WidgetBasePart>(s => s.Get(part.ID)).PartialView.Split('-').Last());
+
+            EditId(await admin.Submit($"/ContentTemplate/Edit/{id}", "/ContentTemplate/Edit", ("Template", "edited"), ("ActionType", "Save")));
+            var copyId = EditId(await admin.Submit($"/ContentTemplate/Copy/{id}", $"/ContentTemplate/Copy/{id}", ("Title", "copied"), ("ActionType", "Save")));
+            Assert.Equal("Widget.Own", Use<IContentTemplateService, ContentTemplate>(s => s.Get(copyId)).ApplyTo);
+            Assert.Equal("true", await admin.GetStringAsync($"/ContentTemplate/ResetTemplate?widgetId={part.ID}"));
+            Assert.Equal("Widget.Own", Use<IWidgetBasePartService, WidgetBasePart>(s => s.Get(part.ID)).PartialView);
+        }
+
+        [Fact]
         public void DefaultTemplatesAreReadFromThePluginFolder()
         {
             var folder = Path.Combine(PluginBase.GetPath<FluidPlug>(), "Liquid");

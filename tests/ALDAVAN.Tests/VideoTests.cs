@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ALDAVAN.Event;
 using ALDAVAN.Video.Models;
@@ -53,6 +54,15 @@ namespace ALDAVAN.Tests
             var response = await host.Admin().PostForm("/Video/Create", ("Title", name + " title"), ("Name", name), ("VideoUrl", "/v.mp4"), ("CultureID", "1"),
                 ("Status", status), ("VideoTypeIDs", typeId.ToString()), ("MetaKeyWords", name + " keys"), ("MetaDescription", name + " text"), ("ActionType", action));
             return int.Parse(response.Headers.Location.ToString().Split('/').Last());
+        }
+
+        /// <summary>Posts the form of a page as a browser would (inputs, checked boxes, textareas), with the given fields changed.</summary>
+        public static async Task<HttpResponseMessage> Submit(this HttpClient client, string page, string action, params (string, string)[] changes)
+        {
+            var fields = Regex.Matches(await client.GetStringAsync(page), "<input(?![^>]*\"checkbox\"(?![^>]*checked))[^>]*? name=\"([^\"]*)\"(?:[^>]*? value=\"([^\"]*)\")?|<textarea[^>]*? name=\"([^\"]*)\"[^>]*>\\n?([^<]*)")
+                .Select(m => m.Groups[1].Success ? (m.Groups[1].Value, m.Groups[2].Value) : (m.Groups[3].Value, m.Groups[4].Value))
+                .Where(m => changes.All(c => c.Item1 != m.Item1)).Select(m => (m.Item1, WebUtility.HtmlDecode(m.Item2)));
+            return await client.PostForm(action, fields.Concat(changes).ToArray());
         }
 
         public static VideoEntity GetVideo(this HostFixture host, int id)
@@ -250,6 +260,70 @@ namespace ALDAVAN.Tests
             Assert.Equal("updated", _host.GetVideo(id).Title);
             Assert.Equal(HttpStatusCode.OK, (await admin.DeleteAsync($"/api/video/Delete/{id}")).StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"/api/video/Get/{id}")).StatusCode);
+        }
+
+        [Fact]
+        public async Task SavingAVideoOnItsEditFormKeepsWhatTheFormDoesNotShow()
+        {
+            var id = await _host.AddVideo(VideoTestHelper.Unique("video"), await _host.AddVideoType(VideoTestHelper.Unique("type")));
+            _host.InScope(s =>
+            {
+                var service = s.GetRequiredService<IVideoService>();
+                var stored = service.Get(id);
+                stored.CreateBy = "ann";
+                service.Update(stored);
+                service.IncreaseCount(stored);
+            });
+            var video = _host.GetVideo(id);
+            await _host.Admin().Submit($"/Video/Edit/{id}", $"/Video/Edit/{id}", ("Title", "saved"), ("ActionType", "Save"));
+            var saved = _host.GetVideo(id);
+            Assert.Equal(("saved", true), (saved.Title, saved.IsPublish));
+            Assert.Equal((video.PublishDate, 1, video.CreateDate, "ann"), (saved.PublishDate, saved.Counter, saved.CreateDate, saved.CreateBy));
+        }
+
+        [Fact]
+        public async Task AVideoTranslationIsAddedInTheAskedCulture()
+        {
+            var admin = _host.Admin();
+            var code = VideoTestHelper.Unique("c");
+            var culture = (int)(await (await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddCulture", new { CultureCode = code, UrlCode = code, Title = code })).ReadJson())["cultureID"];
+            var name = VideoTestHelper.Unique("video");
+            var id = await _host.AddVideo(name, await _host.AddVideoType(VideoTestHelper.Unique("type")));
+            var added = await admin.Submit($"/Video/Create?ContentID={id}&CultureID={culture}", "/Video/Create", ("Title", "translated"), ("ActionType", "Save"));
+            var translation = _host.GetVideo(int.Parse(added.Headers.Location.ToString().Split('/').Last()));
+            Assert.Equal((id.ToString(), culture, name), (translation.ContentID, translation.CultureID, translation.Name));
+            Assert.Equal("translated", (string)(await (await admin.GetAsync($"/api/video/Get/{code}/{id}")).ReadJson())["title"]);
+            Assert.Equal((1, name + " title"), (_host.GetVideo(id).CultureID, _host.GetVideo(id).Title));
+        }
+
+        [Fact]
+        public async Task TheGalleryFormsBlankRowAddsOnlyAGivenVideo()
+        {
+            var admin = _host.Admin();
+            var videoId = await _host.AddVideo(VideoTestHelper.Unique("video"), await _host.AddVideoType(VideoTestHelper.Unique("type")));
+            var created = await admin.Submit("/VideoGallery/Create", "/VideoGallery/Create", ("Title", "blank"), ("ActionType", "Save"));
+            var edit = created.Headers.Location.ToString();
+            await admin.Submit(edit, edit, ("ActionType", "Save"));
+            _host.InScope(s => Assert.Empty(s.GetRequiredService<IVideoGalleryService>().Get(int.Parse(edit.Split('/').Last())).Videos));
+            await admin.Submit(edit, edit, ("Videos[0].Video.VideoID", videoId.ToString()), ("ActionType", "Save"));
+            _host.InScope(s => Assert.Equal(videoId, s.GetRequiredService<IVideoGalleryService>().Get(int.Parse(edit.Split('/').Last())).Videos.Single().Video.VideoID));
+        }
+
+        [Fact]
+        public async Task DetailPageWithoutAnIdGoesToAnUnnamedLatestVideoByItsId()
+        {
+            var admin = _host.Admin();
+            var path = "/" + VideoTestHelper.Unique("d");
+            var page = (string)(await (await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddPage", new { Url = path, Title = "page" })).ReadJson())["id"];
+            await admin.PostAsync("/HostAdmin/PublishPage/" + page, null);
+            await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddWidget", new { AssemblyName = "ALDAVAN.Video", ViewModelTypeName = "ALDAVAN.Video.Models.VideoDetailWidget",
+                ServiceTypeName = "ALDAVAN.Video.Service.VideoDetailWidgetService", PageId = page, ZoneId = "main", PartialView = "Widget.VideoDetail" });
+            var id = await _host.AddVideo("", await _host.AddVideoType(VideoTestHelper.Unique("type")));
+
+            var latest = await _host.Anonymous().GetAsync(path);
+            Assert.Equal(HttpStatusCode.Redirect, latest.StatusCode);
+            Assert.Equal($"{path}/post-{id}.html", latest.Headers.Location.ToString());
+            Assert.Contains("<h1> title</h1>", await _host.Anonymous().GetStringAsync(latest.Headers.Location.ToString()));
         }
 
         [Fact]

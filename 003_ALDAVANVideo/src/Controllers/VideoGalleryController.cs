@@ -36,6 +36,7 @@ namespace ALDAVAN.Video.Controllers
         [DefaultAuthorize(Policy = "Video_Manage")]
         public override IActionResult Create(VideoGallery entity)
         {
+            entity.Videos.RemoveAll(m => m.Video?.VideoID == null);
             return base.Create(entity);
         }
         #endregion
@@ -50,6 +51,7 @@ namespace ALDAVAN.Video.Controllers
         [DefaultAuthorize(Policy = "Video_Manage")]
         public override IActionResult Edit(VideoGallery entity)
         {
+            entity.Videos.RemoveAll(m => m.Video?.VideoID == null);
             return base.Edit(entity);
         }
         #endregion

@@ -117,7 +117,7 @@ namespace ALDAVAN.Video.Service
                 }
                 else
                 {
-                    actionContext.RedirectTo(actionContext.RouteData.GetPath() + "/" + first.Name + ".html", false);
+                    actionContext.RedirectTo(actionContext.RouteData.GetPath() + "/" + (first.Name.IsNullOrWhiteSpace() ? $"post-{first.ID}" : first.Name) + ".html", false);
                     return null;
                 }
             }
