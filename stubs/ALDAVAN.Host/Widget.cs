@@ -232,7 +232,7 @@ namespace ALDAVAN.Widget
             if (item != null)
             {
                 // The base part's view wins: a widget template online changes only the base part.
-                item.PartialView = (widget as WidgetBasePart ?? WidgetBasePartService.Get(widget.ID))?.PartialView ?? item.PartialView;
+                item.PartialView = widget.PartialView;
                 FulfillRelation(item);
             }
             return item;
