@@ -297,6 +297,24 @@ namespace ALDAVAN.Tests
         }
 
         [Fact]
+        public async Task AVideoTypeTranslationIsAddedInTheAskedCulture()
+        {
+            var admin = _host.Admin();
+            var code = VideoTestHelper.Unique("c");
+            var culture = (int)(await (await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddCulture", new { CultureCode = code, UrlCode = code, Title = code })).ReadJson())["cultureID"];
+            var title = VideoTestHelper.Unique("type");
+            var id = await _host.AddVideoType(title);
+            var added = await admin.Submit($"/VideoType/Create?ContentID={id}&CultureID={culture}", "/VideoType/Create", ("Title", "translated"), ("ActionType", "Save"));
+            _host.InScope(s =>
+            {
+                var types = s.GetRequiredService<IVideoTypeService>();
+                var translation = types.Get(int.Parse(added.Headers.Location.ToString().Split('/').Last()));
+                Assert.Equal((id.ToString(), culture, "translated"), (translation.ContentID, translation.CultureID, translation.Title));
+                Assert.Equal((1, title), (types.Get(id).CultureID, types.Get(id).Title));
+            });
+        }
+
+        [Fact]
         public async Task TheGalleryFormsBlankRowAddsOnlyAGivenVideo()
         {
             var admin = _host.Admin();

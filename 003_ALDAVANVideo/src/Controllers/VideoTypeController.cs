@@ -70,6 +70,7 @@ namespace ALDAVAN.Video.Controllers
             if (ContentID.HasValue && CultureID.HasValue)
             {
                 entity = Service.Get(ContentID.Value);
+                entity.CultureID = CultureID.Value;
             }
             else
             {
