@@ -11,6 +11,7 @@ using ALDAVAN.Fluid.Models;
 using ALDAVAN.Fluid.Service;
 using ALDAVAN.Widget;
 using Easy.Models;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -185,6 +186,19 @@ namespace ALDAVAN.Tests
             {
                 Assert.Equal(HttpStatusCode.Unauthorized, (await anonymous.PostAsync(url, Form("ID", "1", "Title", "x"))).StatusCode);
             }
+            // A user who may only view is refused copies too.
+            using var viewOnly = _host.WithWebHostBuilder(b => b.ConfigureTestServices(s => s.AddSingleton<Easy.Mvc.Authorize.IAuthorizer, ViewOnly>()));
+            var viewer = viewOnly.CreateClient(new Microsoft.AspNetCore.Mvc.Testing.WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+            Assert.Equal(HttpStatusCode.OK, (await viewer.GetAsync("/ContentGroup")).StatusCode);
+            foreach (var url in new[] { "/ContentGroup/Copy/1", "/VideoType/Copy/1", "/VideoGallery/Copy/1" })
+            {
+                Assert.Equal(HttpStatusCode.Forbidden, (await viewer.PostAsync(url, Form("ID", "1", "Title", "x"))).StatusCode);
+            }
+        }
+
+        private class ViewOnly : Easy.Mvc.Authorize.IAuthorizer
+        {
+            public bool Authorize(string permission) => permission == null || permission.EndsWith("_View");
         }
     }
 }

@@ -190,6 +190,7 @@ namespace ALDAVAN.Tests
             Assert.Equal("Part", engine.GetAbsolutePath("/Views/Page/Index.liquid", "Part"));
             Assert.Equal("/Views/Page/_Part.liquid", ((FluidView)engine.GetView("/Views/Page/Index.liquid", "_Part.liquid", false).View).Path);
             Assert.False(engine.GetView("/Views/Page/Index.liquid", "Part", false).Success);
+            Assert.False(engine.GetView(null, "~/Views/Page/Index.cshtml", true).Success);
         }
 
         [Fact]

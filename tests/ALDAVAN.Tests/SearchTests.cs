@@ -51,10 +51,14 @@ namespace ALDAVAN.Tests
             var admin = _host.Admin();
             var pageId = await PublishPage("/wombat", "Wombat care");
             Assert.Equal(new[] { "/wombat" }, await Suggest("wombat"));
+            // A search still on a reader keeps it while a later request reopens the changed index.
+            var held = Service<IAnalyzerManger>().Get("en-US").GetIndexReader();
 
             var article = await Post(admin, "/HostAdmin/SaveArticle", new { Title = "Wombat news", IsPublish = true, CultureID = 1, DetailPageUrl = "~/wombat-news" });
             var product = await Post(admin, "/HostAdmin/SaveProduct", new { Title = "Wombat toy", IsPublish = true, CultureID = 1, DetailPageUrl = "~/toys", Url = "wombat" });
             Assert.Equal(new[] { "/toys/wombat.html", "/wombat", "/wombat-news/post-" + article.GetProperty("id") + ".html" }, (await Suggest("wombat")).OrderBy(m => m));
+            Assert.Equal(1, new Lucene.Net.Search.IndexSearcher(held).Search(new Lucene.Net.Search.TermQuery(new Lucene.Net.Index.Term("PathAndQuery", "/wombat")), 1).TotalHits);
+            held.DecRef();
 
             await Post(admin, "/HostAdmin/DeleteArticle/" + article.GetProperty("id"));
             await Post(admin, "/HostAdmin/DeleteProduct/" + product.GetProperty("id"));
@@ -171,8 +175,9 @@ namespace ALDAVAN.Tests
             var id = await PublishPage("/dingo", "Dingo home");
             await PublishPage("/dingo/pups", "Dingo pups");
             await PublishPage("/about/dingo", "Dingo list");
+            await PublishPage("/dingoes", "Dingo pack");
             await Post(_host.Admin(), "/HostAdmin/MovePage/" + id + "?url=/wild/dingo");
-            Assert.Equal(new[] { "/about/dingo", "/wild/dingo", "/wild/dingo/pups" }, (await Suggest("dingo")).OrderBy(m => m));
+            Assert.Equal(new[] { "/about/dingo", "/dingoes", "/wild/dingo", "/wild/dingo/pups" }, (await Suggest("dingo")).OrderBy(m => m));
         }
 
         [Fact]

@@ -218,6 +218,7 @@ namespace ALDAVAN.Tests
             await AddPage(path);
             await AddWidget("VideoListWidget", listPage, new { VideoTypeIDs = new[] { typeId }, DetailPageUrl = "~" + path });
             await AddWidget("VideoListWidget", listPage, new { VideoTypeIDs = new[] { typeId }, DetailPageUrl = "~" + path });
+            await AddWidget("VideoListWidget", listPage, new { VideoTypeIDs = new[] { typeId } });
 
             _host.InScope(s =>
             {
@@ -251,6 +252,7 @@ namespace ALDAVAN.Tests
             var other = await AddWidget("VideoListWidget", page, new { VideoTypeIDs = new[] { 1 }, DetailPageUrl = "~" + old + "x" });
             var top = await AddWidget("VideoTopWidget", page, new { VideoTypeIDs = new[] { 1 }, DetailPageUrl = "~" + old + "x", MoreLink = "~" + old + "/more" });
             var gallery = await AddWidget("VideoGalleryWidget", page, new { VideoGalleryId = 1, DetailPageUrl = "~" + old + "/sub" });
+            var bareTop = await AddWidget("VideoTopWidget", page, new { VideoTypeIDs = new[] { 1 }, DetailPageUrl = "~" + old });
 
             Assert.Equal(HttpStatusCode.OK, (await _admin.PostAsync($"/HostAdmin/MovePage/{page}?url={moved}", null)).StatusCode);
             async Task<JToken> Widget(string id) => await (await _admin.GetAsync("/HostAdmin/GetWidget/" + id)).ReadJson();
@@ -260,6 +262,7 @@ namespace ALDAVAN.Tests
             Assert.Equal("~" + old + "x", (string)topWidget["detailPageUrl"]);
             Assert.Equal("~" + moved + "/more", (string)topWidget["moreLink"]);
             Assert.Equal("~" + moved + "/sub", (string)(await Widget(gallery))["detailPageUrl"]);
+            Assert.Equal("~" + moved, (string)(await Widget(bareTop))["detailPageUrl"]);
         }
     }
 }

@@ -46,6 +46,19 @@ namespace ALDAVAN.Fluid.Controllers
             return base.Create(entity);
         }
 
+        [DefaultAuthorize(Policy = "ContentType_Manage")]
+        public override IActionResult Copy(int Id)
+        {
+            return base.Copy(Id);
+        }
+
+        [HttpPost]
+        [DefaultAuthorize(Policy = "ContentType_Manage")]
+        public override IActionResult Copy(ContentGroup entity)
+        {
+            return base.Copy(entity);
+        }
+
         [HttpPost]
         [DefaultAuthorize(Policy = "ContentType_Manage")]
         public override IActionResult Delete(int id)

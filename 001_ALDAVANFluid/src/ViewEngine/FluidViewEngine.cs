@@ -90,13 +90,14 @@ namespace ALDAVAN.Fluid.ViewEngine
         }
 
         /// <summary>
-        /// Claims any path starting with "~" or "/" or ending in .liquid, and does not check
-        /// whether the file exists.
+        /// Claims a path ending in .liquid, app-relative ("~" or "/") or relative to the executing
+        /// view, and leaves any other path, such as "~/Views/Page/Index.cshtml", to the other
+        /// engines. It does not check whether the file exists.
         /// </summary>
         public ViewEngineResult GetView(string executingFilePath, string viewPath, bool isMainPage)
         {
             var absolutePath = this.GetAbsolutePath(executingFilePath, viewPath);
-            if (IsApplicationRelativePath(viewPath) || IsRelativePath(viewPath))
+            if (IsRelativePath(viewPath))
             {
                 return ViewEngineResult.Found("Default", new FluidView(absolutePath, _fluidRendering));
             }

@@ -38,7 +38,7 @@ namespace ALDAVAN.Search.Controllers
             Pagin pagin = new Pagin
             {
                 PageIndex = p ?? 0,
-                BaseUrlFormat = Url.Action("Search", new { q = q }) + "&p={0}"
+                BaseUrlFormat = Url.Action("Search", new { q = q }) + (string.IsNullOrEmpty(q) ? "?p={0}" : "&p={0}")
             };
             var searchService = HttpContext.RequestServices.GetService<ISearchService>();
             var hostOptionProvider = HttpContext.RequestServices.GetService<IHostOptionProvider>();

@@ -49,7 +49,8 @@ namespace ALDAVAN.Search.Controllers
         }
         /// <summary>
         /// A missing p means page index 0. Url.Action carries q, so the format looks like
-        /// "…Search?q=shoes&amp;p={0}", and the pager fills in the page number.
+        /// "…Search?q=shoes&amp;p={0}" ("…Search?p={0}" without q), and the pager fills in the page
+        /// number.
         /// </summary>
         [Themed]
         public IActionResult Search(string q, int? p)
@@ -57,7 +58,7 @@ namespace ALDAVAN.Search.Controllers
             var pagination = new Pagin
             {
                 PageIndex = p ?? 0,
-                BaseUrlFormat = Url.Action("Search", new { q }) + "&p={0}"
+                BaseUrlFormat = Url.Action("Search", new { q }) + (string.IsNullOrEmpty(q) ? "?p={0}" : "&p={0}")
             };
             var searchService = HttpContext.RequestServices.GetService<ISearchService>();
             var hostOptionProvider = HttpContext.RequestServices.GetService<IHostOptionProvider>();

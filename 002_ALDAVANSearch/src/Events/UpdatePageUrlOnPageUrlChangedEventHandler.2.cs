@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ALDAVAN.Event;
 using ALDAVAN.Page;
 using ALDAVAN.Search.Service;
@@ -21,7 +22,10 @@ namespace ALDAVAN.Search.Events
             if (entity is PageEntity page && e.Data != null)
             {
                 var oldUrl = ToPath(e.Data.ToString());
-                var pages = _searchService.GetByUrlStartsWith(_hostOptionProvider.GetHost(), oldUrl);
+                // Only the page and what lies under it move: old "/a" takes "/a/x" and "/a?p=1",
+                // but not "/ab".
+                var pages = _searchService.GetByUrlStartsWith(_hostOptionProvider.GetHost(), oldUrl)
+                    .Where(m => m.PathAndQuery.Length == oldUrl.Length || "/?".Contains(m.PathAndQuery[oldUrl.Length]));
                 foreach (var item in pages)
                 {
                     _searchService.Remove(item);

@@ -27,7 +27,10 @@ namespace ALDAVAN.Search.Events
             if (entity is PageEntity page && e.Data != null)
             {
                 string oldUrl = ToPath(e.Data.ToString());
-                var webPages = _searchService.GetByUrlStartsWith(_hostOptionProvider.GetHost(), oldUrl);
+                // Only the page and what lies under it move: old "/news" takes "/news/a" and
+                // "/news?id=1", but not "/newsroom".
+                var webPages = _searchService.GetByUrlStartsWith(_hostOptionProvider.GetHost(), oldUrl)
+                    .Where(m => m.PathAndQuery.Length == oldUrl.Length || "/?".Contains(m.PathAndQuery[oldUrl.Length]));
                 foreach (var webPgage in webPages)
                 {
                     _searchService.Remove(webPgage);

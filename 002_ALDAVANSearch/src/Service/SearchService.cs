@@ -63,21 +63,28 @@ namespace ALDAVAN.Search.Service
             foreach (var analyzer in _analyzerManger.GetAll())
             {
                 var reader = analyzer.GetIndexReader();
-                var parser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, SearchFields, analyzer.GetAnalyzer());
-                var keyWordsQuery = parser.Parse(QueryParserBase.Escape(q));
-                if (reader == null || keyWordsQuery == null)
+                try
                 {
-                    continue;
+                    var parser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, SearchFields, analyzer.GetAnalyzer());
+                    var keyWordsQuery = parser.Parse(QueryParserBase.Escape(q));
+                    if (reader == null || keyWordsQuery == null)
+                    {
+                        continue;
+                    }
+                    var query = new BooleanQuery
+                    {
+                        { new TermQuery(new Term(nameof(WebPage.Host), host)), Occur.MUST },
+                        { keyWordsQuery, Occur.MUST }
+                    };
+                    var searcher = new IndexSearcher(reader);
+                    var topDocs = searcher.Search(query, top);
+                    pagin.RecordCount += topDocs.TotalHits;
+                    hits.AddRange(topDocs.ScoreDocs.Select(m => Tuple.Create(m.Score, ToWebPage(searcher.Doc(m.Doc)))));
                 }
-                var query = new BooleanQuery
+                finally
                 {
-                    { new TermQuery(new Term(nameof(WebPage.Host), host)), Occur.MUST },
-                    { keyWordsQuery, Occur.MUST }
-                };
-                var searcher = new IndexSearcher(reader);
-                var topDocs = searcher.Search(query, top);
-                pagin.RecordCount += topDocs.TotalHits;
-                hits.AddRange(topDocs.ScoreDocs.Select(m => Tuple.Create(m.Score, ToWebPage(searcher.Doc(m.Doc)))));
+                    reader?.DecRef();
+                }
             }
             return hits.OrderByDescending(m => m.Item1)
                 .Skip(pagin.PageIndex * pagin.PageSize)
@@ -128,9 +135,16 @@ namespace ALDAVAN.Search.Service
                     { new TermQuery(new Term(nameof(WebPage.Host), host)), Occur.MUST },
                     { new PrefixQuery(new Term(nameof(WebPage.PathAndQuery), path)), Occur.MUST }
                 };
-                var searcher = new IndexSearcher(reader);
-                var topDocs = searcher.Search(query, Math.Max(1, reader.MaxDoc));
-                webPages.AddRange(topDocs.ScoreDocs.Select(m => ToWebPage(searcher.Doc(m.Doc))));
+                try
+                {
+                    var searcher = new IndexSearcher(reader);
+                    var topDocs = searcher.Search(query, Math.Max(1, reader.MaxDoc));
+                    webPages.AddRange(topDocs.ScoreDocs.Select(m => ToWebPage(searcher.Doc(m.Doc))));
+                }
+                finally
+                {
+                    reader.DecRef();
+                }
             }
             return webPages;
         }

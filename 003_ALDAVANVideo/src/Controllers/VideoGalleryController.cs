@@ -66,6 +66,19 @@ namespace ALDAVAN.Video.Controllers
             return base.GetList(query);
         }
 
+        [DefaultAuthorize(Policy = "Video_Manage")]
+        public override IActionResult Copy(int Id)
+        {
+            return base.Copy(Id);
+        }
+
+        [HttpPost]
+        [DefaultAuthorize(Policy = "Video_Manage")]
+        public override IActionResult Copy(VideoGallery entity)
+        {
+            return base.Copy(entity);
+        }
+
         #region Delete
 
         [DefaultAuthorize(Policy = "Video_Manage")]

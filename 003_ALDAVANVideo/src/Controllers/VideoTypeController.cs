@@ -160,6 +160,19 @@ namespace ALDAVAN.Video.Controllers
             return Json(tree);
         }
 
+        [DefaultAuthorize(Policy = "VideoType_Manage")]
+        public override IActionResult Copy(int Id)
+        {
+            return base.Copy(Id);
+        }
+
+        [HttpPost]
+        [DefaultAuthorize(Policy = "VideoType_Manage")]
+        public override IActionResult Copy(VideoType entity)
+        {
+            return base.Copy(entity);
+        }
+
         #region Delete
         [HttpPost]
         [DefaultAuthorize(Policy = "VideoType_Manage")]

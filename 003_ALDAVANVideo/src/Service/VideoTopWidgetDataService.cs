@@ -20,13 +20,13 @@ namespace ALDAVAN.Video.Service
             var data = Get(m => m.DetailPageUrl == oldUrl || m.DetailPageUrl.StartsWith(oldUrl + "/") || m.MoreLink == oldUrl || m.MoreLink.StartsWith(oldUrl + "/"));
             foreach (var item in data)
             {
-                if (item.DetailPageUrl == oldUrl || item.DetailPageUrl.StartsWith(oldUrl + "/"))
+                if (item.DetailPageUrl == oldUrl || item.DetailPageUrl?.StartsWith(oldUrl + "/") == true)
                 {
                     // Keeps the tail after the old prefix, e.g. old "/v", new "/media":
                     // "/v/detail" becomes "/media/detail".
                     item.DetailPageUrl = newUrl + item.DetailPageUrl.Substring(oldUrl.Length);
                 }
-                if (item.MoreLink == oldUrl || item.MoreLink.StartsWith(oldUrl + "/"))
+                if (item.MoreLink == oldUrl || item.MoreLink?.StartsWith(oldUrl + "/") == true)
                 {
                     item.MoreLink = newUrl + item.MoreLink.Substring(oldUrl.Length);
                 }

@@ -67,7 +67,8 @@ namespace ALDAVAN.Search.Service.Analyzers
         }
         /// <summary>
         /// Returns null when the index folder does not exist or holds no index yet, so callers must
-        /// handle a missing index.
+        /// handle a missing index. A reader comes with a reference that the caller releases with
+        /// DecRef, so a reopen on another request does not close it under a running search.
         /// </summary>
         public IndexReader GetIndexReader()
         {
@@ -100,8 +101,14 @@ namespace ALDAVAN.Search.Service.Analyzers
                 }
             }
             // A stale reader is reopened as soon as the index changed, so a search sees the
-            // latest commit.
-            if (!(_indexReader as DirectoryReader).IsCurrent())
+            // latest commit. The check runs under the lock, since a reopen on another request
+            // closes the reader it replaces.
+            bool isCurrent;
+            lock (_readerCreattingLock)
+            {
+                isCurrent = (_indexReader as DirectoryReader).IsCurrent();
+            }
+            if (!isCurrent)
             {
                 if ((DateTime.Now - _lastReOpen).TotalMinutes >= _reOpenMinutes)
                 {
@@ -111,8 +118,9 @@ namespace ALDAVAN.Search.Service.Analyzers
                         if (!(_indexReader as DirectoryReader).IsCurrent())
                         {
                             _lastReOpen = DateTime.Now;
-                            // OpenIfChanged returns null when nothing changed. The old reader is
-                            // disposed only after a new one exists.
+                            // OpenIfChanged returns null when nothing changed. The old reader
+                            // gives up this object's reference only after a new one exists, and
+                            // closes when the searches still on it release theirs.
                             var newReader = Lucene.Net.Index.DirectoryReader.OpenIfChanged(_indexReader as DirectoryReader);
                             if (newReader != null)
                             {
@@ -123,7 +131,11 @@ namespace ALDAVAN.Search.Service.Analyzers
                     }
                 }
             }
-            return _indexReader;
+            lock (_readerCreattingLock)
+            {
+                _indexReader.IncRef();
+                return _indexReader;
+            }
         }
     }
 }
