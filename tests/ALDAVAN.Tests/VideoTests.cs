@@ -32,6 +32,10 @@ namespace ALDAVAN.Tests
 
         public static async Task<JToken> ReadJson(this HttpResponseMessage response) => JToken.Parse(await response.Content.ReadAsStringAsync());
 
+        /// <summary>Adds a culture whose code, URL code and title are the given code; gives its ID.</summary>
+        public static async Task<int> AddCulture(this HttpClient admin, string code)
+            => (int)(await (await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddCulture", new { CultureCode = code, UrlCode = code, Title = code })).ReadJson())["cultureID"];
+
         /// <summary>Runs an action with the plug-in's services of one scope.</summary>
         public static void InScope(this HostFixture host, Action<IServiceProvider> action)
         {
@@ -286,7 +290,7 @@ namespace ALDAVAN.Tests
         {
             var admin = _host.Admin();
             var code = VideoTestHelper.Unique("c");
-            var culture = (int)(await (await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddCulture", new { CultureCode = code, UrlCode = code, Title = code })).ReadJson())["cultureID"];
+            var culture = await admin.AddCulture(code);
             var name = VideoTestHelper.Unique("video");
             var id = await _host.AddVideo(name, await _host.AddVideoType(VideoTestHelper.Unique("type")));
             var added = await admin.Submit($"/Video/Create?ContentID={id}&CultureID={culture}", "/Video/Create", ("Title", "translated"), ("ActionType", "Save"));
@@ -300,8 +304,7 @@ namespace ALDAVAN.Tests
         public async Task AVideoTypeTranslationIsAddedInTheAskedCulture()
         {
             var admin = _host.Admin();
-            var code = VideoTestHelper.Unique("c");
-            var culture = (int)(await (await admin.SendJson(HttpMethod.Post, "/HostAdmin/AddCulture", new { CultureCode = code, UrlCode = code, Title = code })).ReadJson())["cultureID"];
+            var culture = await admin.AddCulture(VideoTestHelper.Unique("c"));
             var title = VideoTestHelper.Unique("type");
             var id = await _host.AddVideoType(title);
             var added = await admin.Submit($"/VideoType/Create?ContentID={id}&CultureID={culture}", "/VideoType/Create", ("Title", "translated"), ("ActionType", "Save"));

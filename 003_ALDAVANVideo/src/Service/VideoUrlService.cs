@@ -125,7 +125,7 @@ public class VideoUrlService : IVideoUrlService
 
         var widgetIds = _widgetVideoTypeRelationService.Get(m => video.VideoTypeIDs.Contains(m.VideoTypeId)).Select(m => m.WidgetId);
         // Widgets without a detail page have nowhere to link to, so they are left out.
-        var urls = _videoListWidgetService.Get(m => widgetIds.Contains(m.ID) && m.DetailPageUrl != null && m.DetailPageUrl != "").Select(m => m.DetailPageUrl).Distinct().ToArray();
+        var urls = _videoListWidgetService.Get(m => widgetIds.Contains(m.ID) && !string.IsNullOrEmpty(m.DetailPageUrl)).Select(m => m.DetailPageUrl).Distinct().ToArray();
         var name = video.Name.IsNullOrWhiteSpace() ? $"post-{video.ID}" : video.Name;
         // Assumes the video's culture exists, since UrlCode is read without a null check.
         var cultureCode = _cultureService.Get(video.CultureID).UrlCode;
