@@ -1,9 +1,7 @@
 // Stand-in start of the CMS web site: registers the host stand-in, creates the plug-ins and lets
 // each configure its services, then creates the schema and maps the routes.
-using System;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.FileProviders;
 
 namespace ALDAVAN.WebHost
 {
@@ -18,8 +16,7 @@ namespace ALDAVAN.WebHost
                 new ALDAVAN.Search.SearchPlug(),
                 new ALDAVAN.Video.VideoPlug(),
             };
-            builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation(options =>
-                options.FileProviders.Add(new PhysicalFileProvider(AppContext.BaseDirectory)));
+            builder.Services.AddCMSHost(builder.Configuration, plugins).AddRazorRuntimeCompilation();
             var app = builder.Build();
             app.UseCMSHost();
             app.Run();
