@@ -32,30 +32,30 @@ namespace ALDAVAN.Fluid.ViewEngine
             {
                 var currentTheme = _themeService.GetCurrentTheme().ID;
 
-                var liquidLocation = $"/wwwroot/themes/{currentTheme}/Views/{{0}}{extension}";
-                var liquidAreaLocation = $"/wwwroot/themes/{currentTheme}/Views/{{2}}/{{1}}/{{0}}{extension}";
-                var liquidControllerLocation = $"/wwwroot/themes/{currentTheme}/Views/{{1}}/{{0}}{extension}";
+                var themeLocation = $"/wwwroot/themes/{currentTheme}/Views/{{0}}{extension}";
+                var themeAreaLocation = $"/wwwroot/themes/{currentTheme}/Views/{{2}}/{{1}}/{{0}}{extension}";
+                var themeControllerLocation = $"/wwwroot/themes/{currentTheme}/Views/{{1}}/{{0}}{extension}";
 
                 if (extension == FluidViewEngine.ViewExtension)
                 {
                     // Only .liquid views also fall back to the shared theme folder, which is
                     // searched last.
-                    var liquidShardLocation = $"/wwwroot/themes/Shared/Views/{{0}}{extension}";
+                    var sharedLocation = $"/wwwroot/themes/Shared/Views/{{0}}{extension}";
                     locations.Add(extension, new string[]
                     {
-                    liquidLocation,
-                    liquidAreaLocation,
-                    liquidControllerLocation,
-                    liquidShardLocation
+                    themeLocation,
+                    themeAreaLocation,
+                    themeControllerLocation,
+                    sharedLocation
                     });
                 }
                 else
                 {
                     locations.Add(extension, new string[]
                         {
-                    liquidLocation,
-                   liquidAreaLocation,
-                    liquidControllerLocation,
+                    themeLocation,
+                   themeAreaLocation,
+                    themeControllerLocation,
                         });
                 }
             }
