@@ -59,8 +59,8 @@ namespace ALDAVAN.Fluid.ViewEngine
         {
             var controllerName = this.GetNormalizedRouteValue(context, ControllerKey);
             var areaName = this.GetNormalizedRouteValue(context, AreaKey);
-            var replacer = context.HttpContext.RequestServices.GetService<IThemeViewLocationFormatService>();
-            var locations = replacer.GetViewLocationFormats(FluidViewEngine.ViewExtension);
+            var formatService = context.HttpContext.RequestServices.GetService<IThemeViewLocationFormatService>();
+            var locations = formatService.GetViewLocationFormats(FluidViewEngine.ViewExtension);
             var fileProvider = _options.FileProvider ?? _hostingEnvironment.ContentRootFileProvider;
             var searchedLocations = new List<string>();
             foreach (string location in locations)
