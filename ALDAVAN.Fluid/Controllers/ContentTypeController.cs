@@ -49,8 +49,7 @@ namespace ALDAVAN.Fluid.Controllers
         {
             // Shows the Create form prefilled from the source type, so posting it creates a new
             // content type.
-            var SourceObj = Service.Get(Id);
-            return View("Create", SourceObj);
+            return View("Create", Service.Get(Id));
         }
 
         [HttpPost]

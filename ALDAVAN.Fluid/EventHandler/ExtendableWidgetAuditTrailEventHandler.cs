@@ -63,8 +63,7 @@ namespace ALDAVAN.Fluid.EventHandler
         private ExtendableWidget GetFullWidget(ExtendableWidget widget)
         {
             var basePart = _widgetBasePartService.Get(widget.ID);
-            var full = _widgetActivator.Create(basePart).GetWidget(basePart);
-            return full as ExtendableWidget;
+            return _widgetActivator.Create(basePart).GetWidget(basePart) as ExtendableWidget;
         }
 
         private void AuditPropertiesUpdate(ExtendableWidget newWidget)
@@ -83,8 +82,7 @@ namespace ALDAVAN.Fluid.EventHandler
             if (!changes.Any())
                 return;
 
-            var widgetType = typeof(ExtendableWidget);
-            _auditTrailService.AuditUpdate(widgetType, newWidget.ID, changes);
+            _auditTrailService.AuditUpdate(typeof(ExtendableWidget), newWidget.ID, changes);
         }
 
         /// <summary>
