@@ -18,9 +18,9 @@ namespace ALDAVAN.Search.Service.Analyzers
         /// These locks are static, so creation is serialized across all analyzer instances, not per
         /// instance.
         /// </summary>
-        private static Object _FSDirCreattingLock = new Object();
-        private static Object _AnalyzerCreattingLock = new object();
-        private static Object _readerCreattingLock = new object();
+        private static Object _FSDirCreatingLock = new Object();
+        private static Object _analyzerCreatingLock = new object();
+        private static Object _readerCreatingLock = new object();
         private FSDirectory _FSDirectory = null;
         private Lucene.Net.Analysis.Analyzer _analyzer = null;
         private IndexReader _indexReader = null;
@@ -35,7 +35,7 @@ namespace ALDAVAN.Search.Service.Analyzers
         {
             if (_FSDirectory == null)
             {
-                lock (_FSDirCreattingLock)
+                lock (_FSDirCreatingLock)
                 {
                     if (_FSDirectory == null)
                     {
@@ -55,7 +55,7 @@ namespace ALDAVAN.Search.Service.Analyzers
         {
             if (_analyzer == null)
             {
-                lock (_AnalyzerCreattingLock)
+                lock (_analyzerCreatingLock)
                 {
                     if (_analyzer == null)
                     {
@@ -82,7 +82,7 @@ namespace ALDAVAN.Search.Service.Analyzers
                 {
                     try
                     {
-                        lock (_readerCreattingLock)
+                        lock (_readerCreatingLock)
                         {
                             if (_indexReader == null)
                             {
@@ -104,7 +104,7 @@ namespace ALDAVAN.Search.Service.Analyzers
             // latest commit. The check runs under the lock, since a reopen on another request
             // closes the reader it replaces.
             bool isCurrent;
-            lock (_readerCreattingLock)
+            lock (_readerCreatingLock)
             {
                 isCurrent = (_indexReader as DirectoryReader).IsCurrent();
             }
@@ -112,7 +112,7 @@ namespace ALDAVAN.Search.Service.Analyzers
             {
                 if ((DateTime.Now - _lastReOpen).TotalMinutes >= _reOpenMinutes)
                 {
-                    lock (_readerCreattingLock)
+                    lock (_readerCreatingLock)
                     {
                         // Checked again under the lock so that only one thread swaps the reader.
                         if (!(_indexReader as DirectoryReader).IsCurrent())
@@ -131,7 +131,7 @@ namespace ALDAVAN.Search.Service.Analyzers
                     }
                 }
             }
-            lock (_readerCreattingLock)
+            lock (_readerCreatingLock)
             {
                 _indexReader.IncRef();
                 return _indexReader;
