@@ -41,9 +41,9 @@ namespace ALDAVAN.Search.Controllers
         public async Task<IActionResult> Index(string token)
         {
             var service = HttpContext.RequestServices.GetService<ICrawlQueue>();
-            var hostOnfo = HttpContext.RequestServices.GetService<IHostOptionProvider>();
+            var hostOptionProvider = HttpContext.RequestServices.GetService<IHostOptionProvider>();
 
-            await service.PushNewCrawlTask(hostOnfo.GetOrigin(), "/sitemap.xml");
+            await service.PushNewCrawlTask(hostOptionProvider.GetOrigin(), "/sitemap.xml");
             ViewBag.RequestUpdate = true;
             return View();
         }

@@ -31,14 +31,14 @@ namespace ALDAVAN.Search.Events
                 // "/news?id=1", but not "/newsroom".
                 var webPages = _searchService.GetByUrlStartsWith(_hostOptionProvider.GetHost(), oldUrl)
                     .Where(m => m.PathAndQuery.Length == oldUrl.Length || "/?".Contains(m.PathAndQuery[oldUrl.Length]));
-                foreach (var webPgage in webPages)
+                foreach (var webPage in webPages)
                 {
-                    _searchService.Remove(webPgage);
+                    _searchService.Remove(webPage);
                     // The old prefix is replaced by the new page URL and the remainder is kept.
                     // For example, old "/news", new "~/blog" and record "/news/a?id=1" give
                     // "/blog/a?id=1".
-                    webPgage.PathAndQuery = ToPath(page.Url + webPgage.PathAndQuery.Substring(oldUrl.Length));
-                    _searchService.Index(webPgage);
+                    webPage.PathAndQuery = ToPath(page.Url + webPage.PathAndQuery.Substring(oldUrl.Length));
+                    _searchService.Index(webPage);
                 }
             }
         }
