@@ -20,9 +20,9 @@ namespace ALDAVAN.Search.Events
         }
         public void Handle(object entity, EventArg e)
         {
-            if (entity is PageEntity layout)
+            if (entity is PageEntity page)
             {
-                var webPage = _webPageConverter.ConvertFromPage(layout);
+                var webPage = _webPageConverter.ConvertFromPage(page);
                 if (webPage != null)
                 {
                     _searchService.Remove(webPage);
