@@ -20,10 +20,10 @@ namespace ALDAVAN.Search.Service
     {
         private const string IDField = "ID";
         private static readonly string[] SearchFields = { nameof(WebPage.Title), nameof(WebPage.KeyWords), nameof(WebPage.MetaDescription) };
-        private readonly IAnalyzerManger _analyzerManger;
-        public SearchService(IAnalyzerManger analyzerManger)
+        private readonly IAnalyzerManger _analyzerManager;
+        public SearchService(IAnalyzerManger analyzerManager)
         {
-            _analyzerManger = analyzerManger;
+            _analyzerManager = analyzerManager;
         }
 
         public void Index(WebPage webPage)
@@ -39,14 +39,14 @@ namespace ALDAVAN.Search.Service
                 new TextField(nameof(WebPage.MetaDescription), webPage.MetaDescription ?? string.Empty, Field.Store.YES),
                 new StoredField(nameof(WebPage.Lastmod), webPage.Lastmod.Ticks)
             };
-            var writer = _analyzerManger.Get(webPage.Culture).GetIndexWriter();
+            var writer = _analyzerManager.Get(webPage.Culture).GetIndexWriter();
             writer.UpdateDocument(new Term(IDField, webPage.Host + webPage.PathAndQuery), document);
             writer.Commit();
         }
 
         public void Remove(WebPage webPage)
         {
-            var writer = _analyzerManger.Get(webPage.Culture).GetIndexWriter();
+            var writer = _analyzerManager.Get(webPage.Culture).GetIndexWriter();
             writer.DeleteDocuments(new Term(IDField, webPage.Host + webPage.PathAndQuery));
             writer.Commit();
         }
@@ -60,7 +60,7 @@ namespace ALDAVAN.Search.Service
                 return new WebPage[0];
             }
             int top = (pagin.PageIndex + 1) * pagin.PageSize;
-            foreach (var analyzer in _analyzerManger.GetAll())
+            foreach (var analyzer in _analyzerManager.GetAll())
             {
                 var reader = analyzer.GetIndexReader();
                 try
@@ -103,7 +103,7 @@ namespace ALDAVAN.Search.Service
             {
                 return keyWords;
             }
-            using (var tokenStream = _analyzerManger.Get().GetAnalyzer().GetTokenStream(nameof(WebPage.Title), q))
+            using (var tokenStream = _analyzerManager.Get().GetAnalyzer().GetTokenStream(nameof(WebPage.Title), q))
             {
                 var term = tokenStream.AddAttribute<ICharTermAttribute>();
                 tokenStream.Reset();
@@ -123,7 +123,7 @@ namespace ALDAVAN.Search.Service
         public IEnumerable<WebPage> GetByUrlStartsWith(string host, string path)
         {
             var webPages = new List<WebPage>();
-            foreach (var analyzer in _analyzerManger.GetAll())
+            foreach (var analyzer in _analyzerManager.GetAll())
             {
                 var reader = analyzer.GetIndexReader();
                 if (reader == null)
