@@ -7,7 +7,7 @@ namespace ALDAVAN.Search.Service
     {
         void Index(WebPage webPage);
         void Remove(WebPage webPage);
-        IEnumerable<WebPage> Search(string host, string q, Pagin pagin);
+        IEnumerable<WebPage> Search(string host, string q, Pagin pagination);
         List<string> ParseKeyWords(string q);
         IEnumerable<WebPage> GetByUrlStartsWith(string host, string path);
     }

@@ -51,15 +51,15 @@ namespace ALDAVAN.Search.Service
             writer.Commit();
         }
 
-        public IEnumerable<WebPage> Search(string host, string q, Pagin pagin)
+        public IEnumerable<WebPage> Search(string host, string q, Pagin pagination)
         {
             var hits = new List<Tuple<float, WebPage>>();
-            pagin.RecordCount = 0;
+            pagination.RecordCount = 0;
             if (q.IsNullOrWhiteSpace())
             {
                 return new WebPage[0];
             }
-            int top = (pagin.PageIndex + 1) * pagin.PageSize;
+            int top = (pagination.PageIndex + 1) * pagination.PageSize;
             foreach (var analyzer in _analyzerManager.GetAll())
             {
                 var reader = analyzer.GetIndexReader();
@@ -78,7 +78,7 @@ namespace ALDAVAN.Search.Service
                     };
                     var searcher = new IndexSearcher(reader);
                     var topDocs = searcher.Search(query, top);
-                    pagin.RecordCount += topDocs.TotalHits;
+                    pagination.RecordCount += topDocs.TotalHits;
                     hits.AddRange(topDocs.ScoreDocs.Select(m => Tuple.Create(m.Score, ToWebPage(searcher.Doc(m.Doc)))));
                 }
                 finally
@@ -87,8 +87,8 @@ namespace ALDAVAN.Search.Service
                 }
             }
             return hits.OrderByDescending(m => m.Item1)
-                .Skip(pagin.PageIndex * pagin.PageSize)
-                .Take(pagin.PageSize)
+                .Skip(pagination.PageIndex * pagination.PageSize)
+                .Take(pagination.PageSize)
                 .Select(m => m.Item2)
                 .ToList();
         }
