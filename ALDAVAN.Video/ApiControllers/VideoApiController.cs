@@ -100,10 +100,10 @@ namespace ALDAVAN.Video.ApiControllers
         [ApiAuthorize(Policy = "Video_Publish")]
         public IActionResult Publish(int id)
         {
-            var page = _videoService.Publish(id);
-            if (page != null)
+            var video = _videoService.Publish(id);
+            if (video != null)
             {
-                return Ok(page);
+                return Ok(video);
             }
             return NotFound();
         }

@@ -162,9 +162,9 @@ namespace ALDAVAN.Video.Service
         {
             // Lists the URLs of pages holding this widget type, cached until a "PageUrlChanged"
             // signal or until a widget change clears it.
-            return _cacheManager.GetOrCreate(VideoDetailWidgetRelatedPageUrls, factory =>
+            return _cacheManager.GetOrCreate(VideoDetailWidgetRelatedPageUrls, entry =>
            {
-               factory.AddExpirationToken(_signals.When("PageUrlChanged"));
+               entry.AddExpirationToken(_signals.When("PageUrlChanged"));
                var pages = WidgetBasePartService.Get(w => Get().Select(m => m.ID).Contains(w.ID)).Select(m => m.PageId).ToArray();
                // Stored "~/" prefixes become "/", so "~/videos" becomes "/videos".
                return DbContext.Page.Where(p => pages.Contains(p.ID)).Select(m => m.Url.Replace("~/", "/")).Distinct().ToArray();

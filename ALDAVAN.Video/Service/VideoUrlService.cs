@@ -43,7 +43,7 @@ public class VideoUrlService : IVideoUrlService
     {
         // Keys are "detailPageUrl-typeId" compared case-insensitively, so two widgets sharing a
         // detail page and type emit their videos once.
-        HashSet<string> excuted = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        HashSet<string> executed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         var cultures = _cultureService.GetActiveCulture();
         foreach (var widget in _videoListWidgetService.Get().ToList())
         {
@@ -51,7 +51,7 @@ public class VideoUrlService : IVideoUrlService
             if (widget.DetailPageUrl.IsNullOrEmpty()) continue;
             foreach (var typeId in _widgetVideoTypeRelationService.GetVideoTypesByWidgetID(widget.ID).ToList())
             {
-                if (!excuted.Add(widget.DetailPageUrl + "-" + typeId)) continue;
+                if (!executed.Add(widget.DetailPageUrl + "-" + typeId)) continue;
                 var videos = _videoService.Get(m => m.Status == (int)RecordStatus.Active && m.IsPublish && m.VideoTypes.Any(t => t.ID == typeId));
                 foreach (var video in videos)
                 {
