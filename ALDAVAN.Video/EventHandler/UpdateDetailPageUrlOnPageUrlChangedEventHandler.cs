@@ -12,17 +12,17 @@ namespace ALDAVAN.Video.EventHandler
     /// </summary>
     public sealed class UpdateDetailPageUrlOnPageUrlChangedEventHandler : IEventHandler
     {
-        readonly IVideoListWidgetDataService _videoListWidgetService;
+        readonly IVideoListWidgetDataService _videoListWidgetDataService;
         readonly IVideoGalleryWidgetDataService _videoGalleryWidgetDataService;
         readonly IVideoTopWidgetDataService _videoTopWidgetDataService;
 
 
         public UpdateDetailPageUrlOnPageUrlChangedEventHandler(
-            IVideoListWidgetDataService videoListWidgetService,
+            IVideoListWidgetDataService videoListWidgetDataService,
             IVideoGalleryWidgetDataService videoGalleryWidgetDataService,
             IVideoTopWidgetDataService videoTopWidgetDataService)
         {
-            _videoListWidgetService = videoListWidgetService;
+            _videoListWidgetDataService = videoListWidgetDataService;
             _videoGalleryWidgetDataService = videoGalleryWidgetDataService;
             _videoTopWidgetDataService = videoTopWidgetDataService;
         }
@@ -33,7 +33,7 @@ namespace ALDAVAN.Video.EventHandler
             if (page != null && e.Data != null)
             {
                 var oldUrl = e.Data.ToString();
-                _videoListWidgetService.UpdateDetailPageUrl(oldUrl, page.Url);
+                _videoListWidgetDataService.UpdateDetailPageUrl(oldUrl, page.Url);
                 _videoGalleryWidgetDataService.UpdateDetailPageUrl(oldUrl, page.Url);
                 _videoTopWidgetDataService.UpdateDetailPageUrl(oldUrl, page.Url);
             }

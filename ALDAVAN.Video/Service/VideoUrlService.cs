@@ -13,21 +13,21 @@ namespace ALDAVAN.Video.Service;
 public class VideoUrlService : IVideoUrlService
 {
     private readonly IVideoService _videoService;
-    private readonly IVideoListWidgetDataService _videoListWidgetService;
+    private readonly IVideoListWidgetDataService _videoListWidgetDataService;
     private readonly IVideoTypeService _videoTypeService;
     private readonly ICultureService _cultureService;
     private readonly CMSApplicationContext _cmsApplicationContext;
     private readonly IWidgetVideoTypeRelationService _widgetVideoTypeRelationService;
 
     public VideoUrlService(IVideoService videoService,
-        IVideoListWidgetDataService videoListWidgetService,
+        IVideoListWidgetDataService videoListWidgetDataService,
         IVideoTypeService videoTypeService,
         MultiLanguage.ICultureService cultureService,
         IApplicationContextAccessor applicationContextAccessor,
         IWidgetVideoTypeRelationService widgetVideoTypeRelationService)
     {
         _videoService = videoService;
-        _videoListWidgetService = videoListWidgetService;
+        _videoListWidgetDataService = videoListWidgetDataService;
         _videoTypeService = videoTypeService;
         _cultureService = cultureService;
         _cmsApplicationContext = applicationContextAccessor.Current;
@@ -45,7 +45,7 @@ public class VideoUrlService : IVideoUrlService
         // detail page and type emit their videos once.
         HashSet<string> executed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         var cultures = _cultureService.GetActiveCulture();
-        foreach (var widget in _videoListWidgetService.Get().ToList())
+        foreach (var widget in _videoListWidgetDataService.Get().ToList())
         {
             // Widgets without a detail page have nowhere to link to, so they are skipped.
             if (widget.DetailPageUrl.IsNullOrEmpty()) continue;
@@ -95,7 +95,7 @@ public class VideoUrlService : IVideoUrlService
     /// </summary>
     public string[] GetDetailPages()
     {
-        return _videoListWidgetService.Get(m => m.DetailPageUrl != null).Select(m => m.DetailPageUrl.ToVirtualPath()).Distinct().ToArray();
+        return _videoListWidgetDataService.Get(m => m.DetailPageUrl != null).Select(m => m.DetailPageUrl.ToVirtualPath()).Distinct().ToArray();
     }
 
     /// <summary>
@@ -125,7 +125,7 @@ public class VideoUrlService : IVideoUrlService
 
         var widgetIds = _widgetVideoTypeRelationService.Get(m => video.VideoTypeIDs.Contains(m.VideoTypeId)).Select(m => m.WidgetId);
         // Widgets without a detail page have nowhere to link to, so they are left out.
-        var urls = _videoListWidgetService.Get(m => widgetIds.Contains(m.ID) && !string.IsNullOrEmpty(m.DetailPageUrl)).Select(m => m.DetailPageUrl).Distinct().ToArray();
+        var urls = _videoListWidgetDataService.Get(m => widgetIds.Contains(m.ID) && !string.IsNullOrEmpty(m.DetailPageUrl)).Select(m => m.DetailPageUrl).Distinct().ToArray();
         var name = video.Name.IsNullOrWhiteSpace() ? $"post-{video.ID}" : video.Name;
         // Assumes the video's culture exists, since UrlCode is read without a null check.
         var cultureCode = _cultureService.Get(video.CultureID).UrlCode;
