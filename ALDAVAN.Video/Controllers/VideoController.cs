@@ -87,7 +87,7 @@ namespace ALDAVAN.Video.Controllers
             }
             else
             {
-                entity = new VideoEntity { Status = 1 };
+                entity = new VideoEntity { Status = (int)RecordStatus.Active };
             }
             return View(entity);
         }

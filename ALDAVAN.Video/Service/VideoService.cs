@@ -184,7 +184,7 @@ namespace ALDAVAN.Video.Service
             // "Latest" here means the highest ID with Status 1 and published, not the latest
             // publish date.
             return FulfillRelation(this.Get()
-                .Where(m => m.CultureID == cultureId && m.Status == 1 && m.IsPublish)
+                .Where(m => m.CultureID == cultureId && m.Status == (int)RecordStatus.Active && m.IsPublish)
                 .OrderByDescending(m => m.ID)
                 .Take(1)
                 .FirstOrDefault());
