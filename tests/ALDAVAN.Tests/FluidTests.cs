@@ -17,7 +17,7 @@ using Xunit;
 
 namespace ALDAVAN.Tests
 {
-    /// <summary>Issue 2: Fluid's content admin through the WebHost.</summary>
+    /// <summary>Fluid's content admin through the WebHost.</summary>
     [Collection("host")]
     public class FluidTests
     {

@@ -71,7 +71,7 @@ namespace ALDAVAN.Tests
     {
     }
 
-    /// <summary>Issue 3: theme views in Liquid and Razor.</summary>
+    /// <summary>Theme views in Liquid and Razor.</summary>
     [Collection("fluid-themes")]
     public class FluidThemeViewTests
     {
@@ -135,7 +135,7 @@ namespace ALDAVAN.Tests
         }
     }
 
-    /// <summary>Issue 3: view locations, widget templates online, the widget schema audit and content list links.</summary>
+    /// <summary>View locations, widget templates online, the widget schema audit and content list links.</summary>
     [Collection("host")]
     public class FluidViewTests
     {
